@@ -11,7 +11,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
     {
         #region CollectBeams
         /// <summary>
-        /// Only model objects whose type name is the UI Beam type are collected. Other objects are
+        /// Only model objects whose type name is the Beam type are collected. Other objects are
         /// skipped.
         /// </summary>
         private void CollectBeams(ModelObjectEnumerator moen, ref Connections con)
@@ -20,7 +20,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
             while (moen.MoveNext())
             {
                 ModelObject mo = moen.Current;
-                if (mo.ToString() == "Tekla.Structures.Model.UI.Beam")
+                if (mo.ToString() == "Tekla.Structures.Model.Beam")
                 {
                     Beam b = mo as Beam;
                     con.partsForConnection.Add(b);
@@ -30,7 +30,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         #endregion
         #region MarkBeams
         /// <summary>
-        /// Every UI Beam in the enumerator is tagged with BAR_SYMBOL = 1. A null enumerator is
+        /// Every Beam in the enumerator is tagged with BAR_SYMBOL = 1. A null enumerator is
         /// ignored.
         /// </summary>
         private void MarkBeams(ModelObjectEnumerator moen)
@@ -40,7 +40,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 while (moen.MoveNext())
                 {
                     ModelObject mo = moen.Current;
-                    if (mo.ToString() == "Tekla.Structures.Model.UI.Beam")
+                    if (mo.ToString() == "Tekla.Structures.Model.Beam")
                     {
                         int i = 1;
                         (mo as Beam).SetUserProperty("BAR_SYMBOL", (int)i);
@@ -410,7 +410,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
             // Pipe end points are taken from the first three contour points of a polybeam. Which
             // two are used depends on which pair shares X and Y, meaning a vertical leg. The
             // reverse flag swaps begin and end.
-            if (pOne.ToString() == "Tekla.Structures.Model.UI.PolyBeam")
+            if (pOne.ToString() == "Tekla.Structures.Model.PolyBeam")
             {
 
                 PolyBeam polb1 = pOne as PolyBeam;

@@ -159,7 +159,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 if (P1 != null)
                 {
                     Point P1Rp = new Point(P1.X - val5, SOL.MinimumPoint.Y + val7, P1.Z);
-                    Point P1Rn2 = new Point(P1.X + val6, SOL.MinimumPoint.Y, AS.Z);
+                    Point P1Rn3 = new Point(P1.X + val6, SOL.MinimumPoint.Y, AS.Z);
                     Point tE1 = new Point();
                     Point tE2 = new Point();
                     Solid SOL3 = PB.GetSolid();
@@ -196,22 +196,22 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     // calculate the intersection point with the line
                     double Z_point = Intersection.LineToPlane(line01, FXK2).Z;
                     Point P2Rp = new Point();
-                    Point Inter11 = new Point((P1Rp.X + P1Rn2.X) / 2, (P1Rp.Y + P1Rn2.Y) / 2, SOL.MaximumPoint.Z);
+                    Point Inter11 = new Point((P1Rp.X + P1Rn3.X) / 2, (P1Rp.Y + P1Rn3.Y) / 2, SOL.MaximumPoint.Z);
 
                     // The depth rules apply in priority order. v1 measures down from the top of X,
                     // v2 measures up from the bottom of X, and d_min measures down from the pipe
                     // underside. If all three are DEF, P2Rp keeps its default value.
                     if (val1 != Constants.DEF)
                     {
-                        P2Rp = new Point((P1Rp.X + P1Rn2.X) / 2, (P1Rp.Y + P1Rn2.Y) / 2, SOL.MaximumPoint.Z - val1);
+                        P2Rp = new Point((P1Rp.X + P1Rn3.X) / 2, (P1Rp.Y + P1Rn3.Y) / 2, SOL.MaximumPoint.Z - val1);
                     }
                     else if (val1 == Constants.DEF && val2 != Constants.DEF)
                     {
-                        P2Rp = new Point((P1Rp.X + P1Rn2.X) / 2, (P1Rp.Y + P1Rn2.Y) / 2, SOL.MinimumPoint.Z + val2);
+                        P2Rp = new Point((P1Rp.X + P1Rn3.X) / 2, (P1Rp.Y + P1Rn3.Y) / 2, SOL.MinimumPoint.Z + val2);
                     }
                     else if (val1 == Constants.DEF && val2 == Constants.DEF && val3 != Constants.DEF)
                     {
-                        P2Rp = new Point((P1Rp.X + P1Rn2.X) / 2, (P1Rp.Y + P1Rn2.Y) / 2, Z_point - val3);
+                        P2Rp = new Point((P1Rp.X + P1Rn3.X) / 2, (P1Rp.Y + P1Rn3.Y) / 2, Z_point - val3);
                     }
                     Beam eee2 = new Beam(Inter11, P2Rp);
                     // The box width is the sum of both side offsets and its height is h1. The int

@@ -31,15 +31,23 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
 		private enum ConnectionType
 		{
-			Type0 = 0,
-			Type1 = 1,
-			Type2 = 2,
-			Type3 = 3,
-			Type4 = 4,
-			Type5 = 5,
-			Type6 = 6,
-			Type7 = 7,
-			Type8 = 8
+			zero = 0,
+			one = 1,
+			two = 2,
+			three = 3,
+			cham300 = 4,
+			cham150 = 5,
+			six = 6,
+			seven = 7,
+			AddPipes = 8,
+			Top = one,
+			Bottom = two,
+			Taper = three,
+			Start = six,
+			End = seven,
+			ConcreteCurve = cham300,
+			SteelCurve = cham150,
+			SkipPipes = zero
 		}
 	
 		public enum pipeSlabExit

@@ -67,196 +67,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 security.SecretVersionNumberString = StringResourceLoader.GetString(697);
                 if (security.ObtainPermission(true))
                 {
-                    // This beam is inserted and deleted at once, so it never stays in the model.
-                    Beam testBeam = new Beam();
-                    testBeam.Class = StringResourceLoader.GetString(699);
-                    testBeam.StartPoint = new Point(0, 0, 0);
-                    testBeam.EndPoint = new Point(10, 0, 0);
-                    testBeam.Profile.ProfileString = StringResourceLoader.GetString(688);
-                    testBeam.Insert();
-                    testBeam.Delete();
-                    // When the plug-in is rerun from saved input, DefineInput did not run in this
-                    // instance, so the input passed to Run is used instead.
-                    if (this.inputDefinitions == null)
-                    {
-                        this.inputDefinitions = input;
-                        this.pluginData.SetInputObjects(this.inputDefinitions);
-                    }
-                    if (this.pluginData.isInputValid == true)
-                    {
-                        List<int> pipeClasses = new List<int>();
-                        cs_net_lib.Input.ParseIntList(this.pluginData.classListPipe,
-                                                      ref pipeClasses);
-                        List<string> pipeNames = new List<string>();
-                        cs_net_lib.Input.ParseStringList(this.pluginData.nameListPipe,
-                                                         ref pipeNames);
-                        string slabMaterial = this.pluginData.slabMaterial;
-                        List<int> slabClasses = new List<int>();
-                        cs_net_lib.Input.ParseIntList(this.pluginData.slabClassList,
-                                                      ref slabClasses);
-                        List<string> slabNames = new List<string>();
-                        cs_net_lib.Input.ParseStringList(this.pluginData.slabNameList,
-                                                         ref slabNames);
-                        Beam selectedBeam = this.pluginData.selectedObject as Beam;
-                        Assembly mainAssembly = selectedBeam.GetAssembly();
-                        ArrayList assemblyObjects = new ArrayList();
-                        // Climbs to the outermost assembly, so pipes in sibling sub-assemblies of
-                        // the picked beam are collected too.
-                        while (mainAssembly.GetAssembly() != null)
-                        {
-                            mainAssembly = mainAssembly.GetAssembly();
-                        }
-                        this.GetAllBeamsAndSubAssemblies(mainAssembly, ref assemblyObjects);
-                        ArrayList pipeBeams = new ArrayList();
-                        this.CollectBeamsByClassAndName(pipeClasses, pipeNames, assemblyObjects, ref pipeBeams);
-                        if (pipeBeams.Count == 0)
-                        {
-                            Tekla.Structures.Model.Operations.Operation.DisplayPrompt(
-                            this.localization.GetText(StringResourceLoader.GetString(718)));
-                        }
-                        else
-                        {
-                            ArrayList uncutObjects = new ArrayList();
-                            ArrayList slabs = new ArrayList();
-                            CollectUncutObjects(ref uncutObjects);
-                            CollectPartsByClassAndName(slabClasses, slabNames, slabMaterial, uncutObjects,
-                                                       ref slabs);
-                            // Pipe beams can match the slab filters as well; they are dropped from
-                            // the slab list so a pipe never cuts itself.
-                            RemoveDuplicateParts(pipeBeams, ref slabs);
-                            if (slabs.Count == 0)
-                            {
-                                Tekla.Structures.Model.Operations.Operation.DisplayPrompt(
-                                this.localization.GetText(StringResourceLoader.GetString(759)));
-                            }
-                            else
-                            {
-                                List<Pipes> pipes = new List<Pipes>();
-                                Point startPoint = new Point();
-                                Point endPoint = new Point();
-                                Point origin = new Point();
-                                T3D.CoordinateSystem coordinateSystem =
-                                                            selectedBeam.GetCoordinateSystem();
-                                // The work plane is set from the picked beam's own coordinate
-                                // system, and its origin is then read back in that plane.
-                                this.setPlane.Begin(coordinateSystem.Origin,
-                                                    coordinateSystem.AxisX,
-                                                    coordinateSystem.AxisY);
-                                selectedBeam.Select();
-                                coordinateSystem = selectedBeam.GetCoordinateSystem();
-                                origin = new Point(coordinateSystem.Origin);
-                                this.setPlane.AddPoints(new Point[]{origin
-                                                                   });
-                                this.setPlane.End();
-                                ProcessBeamGroup(ref startPoint, selectedBeam, origin,
-                                                 pipeBeams, ref pipes);
-                                double pipeDistance = 0;
-                                // pipeDistance is filled here and later passed to
-                                // PlaceCuttingLevels.
-                                CollectPipes(startPoint, pipeBeams, ref pipes,
-                                             ref pipeDistance);
-                                GetPipeEndPoint(ref endPoint, pipes);
-                                UpdatePipeThickness(ref pipes);
-                                // Unset limits are turned into Constants.DEF so that the checks
-                                // below can detect them.
-                                cs_net_lib.Input.Def(ref this.pluginData.bottomLevelLimit,
-                                                     Constants.DEF);
-                                cs_net_lib.Input.Def(ref this.pluginData.topLevelLimit,
-                                                     Constants.DEF);
-                                string missingLimitText = string.Empty;
-                                bool limitMissing = false;
-                                // If both limits are missing, the top-limit message overwrites the
-                                // bottom one, so only one prompt is shown.
-                                if (this.pluginData.bottomLevelLimit == Constants.DEF)
-                                {
-                                    missingLimitText = StringResourceLoader.GetString(572);
-                                    limitMissing = true;
-                                }
-                                if (this.pluginData.topLevelLimit == Constants.DEF)
-                                {
-                                    missingLimitText = StringResourceLoader.GetString(604);
-                                    limitMissing = true;
-                                }
-                                if (limitMissing)
-                                {
-                                    Tekla.Structures.Model.Operations.Operation.DisplayPrompt(
-                                    this.localization.GetText(missingLimitText));
-                                }
-                                else
-                                {
-                                    FindSlabsAlongPipes(ref pipes, slabs);
-                                    if (AllPipesHaveNoSlabs(pipes) == true)
-                                    {
-                                        Tekla.Structures.Model.Operations.Operation.DisplayPrompt(
-                                        this.localization.GetText(StringResourceLoader.GetString(611)));
-                                    }
-                                    else
-                                    {
-                                        // Run twice: once on the slabs found along the pipes, and
-                                        // again after AssignSlabsToPipes has changed each pipe's
-                                        // slab list.
-                                        ComputeSlabLimits(ref pipes);
-                                        AssignSlabsToPipes(ref pipes, slabs);
-                                        ComputeSlabLimits(ref pipes);
-                                        double cutLevel = 0;
-                                        CutPipesAcrossSlabs(ref pipes, ref cutLevel);
-                                        SortPipeCuts(ref pipes);
-                                        // currentLevel starts from the level found by
-                                        // CutPipesAcrossSlabs, and PlaceCuttingLevels may move it
-                                        // further before the cut-out boxes use it.
-                                        double currentLevel = cutLevel;
-                                        CutAllPipes(ref pipes);
-                                        List<Point> startPoints =
-                                                                 new List<Point>();
-                                        List<Point> endPoints =
-                                                                 new List<Point>();
-                                        List<Point> insidePoints =
-                                                                 new List<Point>();
-                                        List<Point> outsidePoints =
-                                                                 new List<Point>();
-                                        // Must run after CutAllPipes, because it reads cuttedPipes
-                                        // and the cut-out box collisions.
-                                        CollectCutPoints(pipes, ref startPoints,
-                                                         ref endPoints, ref insidePoints,
-                                                         ref outsidePoints);
-                                        ProcessPipes(ref pipes);
-                                        ArrayList cutObjects = new ArrayList();
-                                        PlaceCuttingLevels(ref pipes, ref currentLevel,
-                                                           pipeDistance, startPoint, endPoint,
-                                                           ref cutObjects, cutLevel);
-                                        // Defaults are filled only after the pipes are cut,
-                                        // because they are derived from the first, last and
-                                        // thickest pipe.
-                                        ApplyThicknessDefaults(pipes);
-                                        ProcessCutOutBoxes(ref pipes, currentLevel,
-                                                           startPoints, endPoints, insidePoints,
-                                                           outsidePoints);
-                                        // The single contour beam is used only for one pipe cut
-                                        // into exactly one piece, and only when both end settings
-                                        // are non-zero; every other case cuts the start and end
-                                        // sides separately.
-                                        if (pipes.Count == 1 &&
-                                            pipes[0].cuttedPipes.Count == 1 &&
-                                            this.pluginData.endCBup != 0 &&
-                                            this.pluginData.endCBdown != 0)
-                                        {
-                                            ReplaceWithContourBeam(ref pipes);
-                                        }
-                                        else
-                                        {
-                                            CutAtStartSide(ref pipes, startPoint,
-                                                           cutLevel, ref cutObjects);
-                                            CutAtEndSide(ref pipes, endPoint,
-                                                         cutLevel, ref cutObjects);
-                                        }
-                                        ArrayList connectionGroups = new ArrayList();
-                                        BuildConnectionGroups(ref cutObjects, ref connectionGroups);
-                                        ApplyTubesToSlabs(connectionGroups);
-                                    }
-                                }
-                            }
-                        }
-                    }
+                    this.RunLicensed(input);
                 }
             }
             catch (Exception exception)
@@ -266,6 +77,202 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 exception.ToString();
             }
             return true;
+        }
+        /// <summary>
+        /// The run behind the licence check: Run calls it only when permission is granted.
+        /// </summary>
+        private void RunLicensed(List<InputDefinition> input)
+        {
+            // This beam is inserted and deleted at once, so it never stays in the model.
+            Beam testBeam = new Beam();
+            testBeam.Class = StringResourceLoader.GetString(699);
+            testBeam.StartPoint = new Point(0, 0, 0);
+            testBeam.EndPoint = new Point(10, 0, 0);
+            testBeam.Profile.ProfileString = StringResourceLoader.GetString(688);
+            testBeam.Insert();
+            testBeam.Delete();
+            // When the plug-in is rerun from saved input, DefineInput did not run in this
+            // instance, so the input passed to Run is used instead.
+            if (this.inputDefinitions == null)
+            {
+                this.inputDefinitions = input;
+                this.pluginData.SetInputObjects(this.inputDefinitions);
+            }
+            if (this.pluginData.isInputValid == true)
+            {
+                List<int> pipeClasses = new List<int>();
+                cs_net_lib.Input.ParseIntList(this.pluginData.classListPipe,
+                                              ref pipeClasses);
+                List<string> pipeNames = new List<string>();
+                cs_net_lib.Input.ParseStringList(this.pluginData.nameListPipe,
+                                                 ref pipeNames);
+                string slabMaterial = this.pluginData.slabMaterial;
+                List<int> slabClasses = new List<int>();
+                cs_net_lib.Input.ParseIntList(this.pluginData.slabClassList,
+                                              ref slabClasses);
+                List<string> slabNames = new List<string>();
+                cs_net_lib.Input.ParseStringList(this.pluginData.slabNameList,
+                                                 ref slabNames);
+                Beam selectedBeam = this.pluginData.selectedObject as Beam;
+                Assembly mainAssembly = selectedBeam.GetAssembly();
+                ArrayList assemblyObjects = new ArrayList();
+                // Climbs to the outermost assembly, so pipes in sibling sub-assemblies of
+                // the picked beam are collected too.
+                while (mainAssembly.GetAssembly() != null)
+                {
+                    mainAssembly = mainAssembly.GetAssembly();
+                }
+                this.GetAllBeamsAndSubAssemblies(mainAssembly, ref assemblyObjects);
+                ArrayList pipeBeams = new ArrayList();
+                this.CollectBeamsByClassAndName(pipeClasses, pipeNames, assemblyObjects, ref pipeBeams);
+                if (pipeBeams.Count == 0)
+                {
+                    Tekla.Structures.Model.Operations.Operation.DisplayPrompt(
+                    this.localization.GetText(StringResourceLoader.GetString(718)));
+                }
+                else
+                {
+                    ArrayList uncutObjects = new ArrayList();
+                    ArrayList slabs = new ArrayList();
+                    CollectUncutObjects(ref uncutObjects);
+                    CollectPartsByClassAndName(slabClasses, slabNames, slabMaterial, uncutObjects,
+                                               ref slabs);
+                    // Pipe beams can match the slab filters as well; they are dropped from
+                    // the slab list so a pipe never cuts itself.
+                    RemoveDuplicateParts(pipeBeams, ref slabs);
+                    if (slabs.Count == 0)
+                    {
+                        Tekla.Structures.Model.Operations.Operation.DisplayPrompt(
+                        this.localization.GetText(StringResourceLoader.GetString(759)));
+                    }
+                    else
+                    {
+                        List<Pipes> pipes = new List<Pipes>();
+                        Point startPoint = new Point();
+                        Point endPoint = new Point();
+                        Point origin = new Point();
+                        T3D.CoordinateSystem coordinateSystem =
+                                                    selectedBeam.GetCoordinateSystem();
+                        // The work plane is set from the picked beam's own coordinate
+                        // system, and its origin is then read back in that plane.
+                        this.setPlane.Begin(coordinateSystem.Origin,
+                                            coordinateSystem.AxisX,
+                                            coordinateSystem.AxisY);
+                        selectedBeam.Select();
+                        coordinateSystem = selectedBeam.GetCoordinateSystem();
+                        origin = new Point(coordinateSystem.Origin);
+                        this.setPlane.AddPoints(new Point[]{origin
+                                                           });
+                        this.setPlane.End();
+                        ProcessBeamGroup(ref startPoint, selectedBeam, origin,
+                                         pipeBeams, ref pipes);
+                        double pipeDistance = 0;
+                        // pipeDistance is filled here and later passed to
+                        // PlaceCuttingLevels.
+                        CollectPipes(startPoint, pipeBeams, ref pipes,
+                                     ref pipeDistance);
+                        GetPipeEndPoint(ref endPoint, pipes);
+                        UpdatePipeThickness(ref pipes);
+                        // Unset limits are turned into Constants.DEF so that the checks
+                        // below can detect them.
+                        cs_net_lib.Input.Def(ref this.pluginData.bottomLevelLimit,
+                                             Constants.DEF);
+                        cs_net_lib.Input.Def(ref this.pluginData.topLevelLimit,
+                                             Constants.DEF);
+                        string missingLimitText = string.Empty;
+                        bool limitMissing = false;
+                        // If both limits are missing, the top-limit message overwrites the
+                        // bottom one, so only one prompt is shown.
+                        if (this.pluginData.bottomLevelLimit == Constants.DEF)
+                        {
+                            missingLimitText = StringResourceLoader.GetString(572);
+                            limitMissing = true;
+                        }
+                        if (this.pluginData.topLevelLimit == Constants.DEF)
+                        {
+                            missingLimitText = StringResourceLoader.GetString(604);
+                            limitMissing = true;
+                        }
+                        if (limitMissing)
+                        {
+                            Tekla.Structures.Model.Operations.Operation.DisplayPrompt(
+                            this.localization.GetText(missingLimitText));
+                        }
+                        else
+                        {
+                            FindSlabsAlongPipes(ref pipes, slabs);
+                            if (AllPipesHaveNoSlabs(pipes) == true)
+                            {
+                                Tekla.Structures.Model.Operations.Operation.DisplayPrompt(
+                                this.localization.GetText(StringResourceLoader.GetString(611)));
+                            }
+                            else
+                            {
+                                // Run twice: once on the slabs found along the pipes, and
+                                // again after AssignSlabsToPipes has changed each pipe's
+                                // slab list.
+                                ComputeSlabLimits(ref pipes);
+                                AssignSlabsToPipes(ref pipes, slabs);
+                                ComputeSlabLimits(ref pipes);
+                                double cutLevel = 0;
+                                CutPipesAcrossSlabs(ref pipes, ref cutLevel);
+                                SortPipeCuts(ref pipes);
+                                // currentLevel starts from the level found by
+                                // CutPipesAcrossSlabs, and PlaceCuttingLevels may move it
+                                // further before the cut-out boxes use it.
+                                double currentLevel = cutLevel;
+                                CutAllPipes(ref pipes);
+                                List<Point> startPoints =
+                                                         new List<Point>();
+                                List<Point> endPoints =
+                                                         new List<Point>();
+                                List<Point> insidePoints =
+                                                         new List<Point>();
+                                List<Point> outsidePoints =
+                                                         new List<Point>();
+                                // Must run after CutAllPipes, because it reads cuttedPipes
+                                // and the cut-out box collisions.
+                                CollectCutPoints(pipes, ref startPoints,
+                                                 ref endPoints, ref insidePoints,
+                                                 ref outsidePoints);
+                                ProcessPipes(ref pipes);
+                                ArrayList cutObjects = new ArrayList();
+                                PlaceCuttingLevels(ref pipes, ref currentLevel,
+                                                   pipeDistance, startPoint, endPoint,
+                                                   ref cutObjects, cutLevel);
+                                // Defaults are filled only after the pipes are cut,
+                                // because they are derived from the first, last and
+                                // thickest pipe.
+                                ApplyThicknessDefaults(pipes);
+                                ProcessCutOutBoxes(ref pipes, currentLevel,
+                                                   startPoints, endPoints, insidePoints,
+                                                   outsidePoints);
+                                // The single contour beam is used only for one pipe cut
+                                // into exactly one piece, and only when both end settings
+                                // are non-zero; every other case cuts the start and end
+                                // sides separately.
+                                if (pipes.Count == 1 &&
+                                    pipes[0].cuttedPipes.Count == 1 &&
+                                    this.pluginData.endCBup != 0 &&
+                                    this.pluginData.endCBdown != 0)
+                                {
+                                    ReplaceWithContourBeam(ref pipes);
+                                }
+                                else
+                                {
+                                    CutAtStartSide(ref pipes, startPoint,
+                                                   cutLevel, ref cutObjects);
+                                    CutAtEndSide(ref pipes, endPoint,
+                                                 cutLevel, ref cutObjects);
+                                }
+                                ArrayList connectionGroups = new ArrayList();
+                                BuildConnectionGroups(ref cutObjects, ref connectionGroups);
+                                ApplyTubesToSlabs(connectionGroups);
+                            }
+                        }
+                    }
+                }
+            }
         }
         /// <summary>
         /// Labels each collision point of every cut-out box as start, outside, inside or end, and
