@@ -405,10 +405,10 @@ namespace Tekla.Structures.Model
         public override bool Delete()
         {
             Part stored = StoredObject as Part;
-            if (stored != null)
+            ModelObject assembly;
+            if (stored != null && Model.Stored.TryGetValue(stored.AssemblyId, out assembly))
             {
-                Assembly assembly = Model.Stored[stored.AssemblyId] as Assembly;
-                assembly.Detach(stored.Identifier.ID);
+                ((Assembly)assembly).Detach(stored.Identifier.ID);
             }
             return base.Delete();
         }
