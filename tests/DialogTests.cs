@@ -26,6 +26,7 @@ namespace Tests
         public void ApplyHandsTheTypedValueToTheHostUnderItsFieldsAttribute()
         {
             Assert.Equal(6, Field<TabControl>("tabControl1").TabCount);
+            Assert.NotNull(Field<PictureBox>("pictureBox1").Image);
             Field<TextBox>("textBox28").Text = "C25/30";
             Button apply = Field<OkApplyModifyGetOnOffCancel>("okApplyModifyGetOnOffCancel1").Controls[0].Controls.OfType<Button>().First(button => button.Text == "Apply");
             string output = Output(apply.PerformClick);
