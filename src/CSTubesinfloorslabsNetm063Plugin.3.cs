@@ -214,8 +214,8 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
             if (interList2.Count == 0 && interList1.Count == 0)
             {
 
-                interList2 = s1.Intersect(pieceOrig, pieceEnd);
-                interList1 = s2.Intersect(pieceOrig2, pieceEnd2);
+                interList2 = s2.Intersect(pieceOrig, pieceEnd);
+                interList1 = s1.Intersect(pieceOrig2, pieceEnd2);
             }
 
 

@@ -514,6 +514,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         {
             Point p1 = new Point();
             Point p2 = new Point();
+            bool linked = false;
             for (int i = 0; i < c.Count; i++)
             {
                 Beam bm = c[i] as Beam;
@@ -533,12 +534,13 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 {
                     a.Add(bm);
                     c.Remove(bm);
+                    linked = true;
                     break;
                 }
             }
-            // The recursion ends once every piece has been removed from c. Its depth can grow with
-            // the number of pieces.
-            if (c.Count == 0)
+            // The recursion ends once every piece has been removed from c, or when a pass links no
+            // piece. Its depth can grow with the number of pieces.
+            if (c.Count == 0 || !linked)
                 return;
             CollectNearbyBeams(ref a, ref p2, ref c, reverse);
         }

@@ -289,12 +289,12 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 				{
 					// Negating midLevel for Bottom flips the cut direction. With the hit at Z=0
 					// and midLevel=40, a Top cut runs from Z=1 to Z=-40, and a Bottom cut runs
-					// from Z=1 to Z=40.
+					// from Z=-1 to Z=40.
 					if (clasChamfer == ConnectionType.Bottom){midLevel = -1 * midLevel;} 
 					
 					// The 1-unit overshoot past the hit point makes the cutting body start just
-					// outside the face.
-					mBeam.StartPoint = new Point(cutPoint.X, cutPoint.Y, cutPoint.Z + 1);
+					// outside the face: above the top face, below the bottom face.
+					mBeam.StartPoint = new Point(cutPoint.X, cutPoint.Y, cutPoint.Z + (clasChamfer == ConnectionType.Bottom ? -1 : 1));
 					mBeam.EndPoint = new Point(cutPoint.X, cutPoint.Y, cutPoint.Z - midLevel);
 					mBeam.Profile.ProfileString = profileString;
 	                mBeam.Position.Plane = Position.PlaneEnum.MIDDLE; mBeam.Position.Depth = Position.DepthEnum.MIDDLE;
@@ -401,16 +401,16 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 						Solid assecSolid = auxS.GetSolid();
 						ArrayList distances = new ArrayList();
 						distances = assecSolid.Intersect(new Point(p1.X, p1.Y, levelLimit), new Point(p1.X, p1.Y, levelDown));
-						if (distances.Count != 0 && !auxP.slabs.Contains(auxS))
+						if (distances.Count != 0)
 						{
-							auxP.slabs.Add(auxS);
+							if (!auxP.slabs.Contains(auxS)) { auxP.slabs.Add(auxS); }
 							founds = 1;
 						}
 						distances = new ArrayList();
 						distances = assecSolid.Intersect(new Point(p2.X, p2.Y, levelLimit), new Point(p2.X, p2.Y, levelDown));
-						if (distances.Count != 0 && !auxP.slabs.Contains(auxS))
+						if (distances.Count != 0)
 						{
-							auxP.slabs.Add(auxS);
+							if (!auxP.slabs.Contains(auxS)) { auxP.slabs.Add(auxS); }
 							founde = 1;
 						}
 					}
@@ -443,16 +443,16 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 							Solid assecSolid = auxS.GetSolid();
 							ArrayList distances = new ArrayList();
 							distances = assecSolid.Intersect(new Point(p1.X, p1.Y, levelLimit), new Point(p1.X, p1.Y, levelDown));
-							if (distances.Count != 0 && !auxP.slabs.Contains(auxS))
+							if (distances.Count != 0)
 							{
-								auxP.slabs.Add(auxS);
+								if (!auxP.slabs.Contains(auxS)) { auxP.slabs.Add(auxS); }
 								founds = 1;
 							}
 							distances = new ArrayList();
 							distances = assecSolid.Intersect(new Point(p2.X, p2.Y, levelLimit), new Point(p2.X, p2.Y, levelDown));
-							if (distances.Count != 0 && !auxP.slabs.Contains(auxS))
+							if (distances.Count != 0)
 							{
-								auxP.slabs.Add(auxS);
+								if (!auxP.slabs.Contains(auxS)) { auxP.slabs.Add(auxS); }
 								founde = 1;
 							}
 						}

@@ -272,7 +272,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 double len1 = Tekla.Structures.Geometry3d.Distance.PointToPoint((Tekla.Structures.Geometry3d.Point)p1, startPoint);
                 double len2 = Tekla.Structures.Geometry3d.Distance.PointToPoint((Tekla.Structures.Geometry3d.Point)p2, startPoint);
 
-				if (len1 < len2)
+				if (len1 < len2 && !cs_net_lib.Compare.EQ(len1, len2))
 				{
 					return 1;
 				}

@@ -248,11 +248,12 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                                                    startPoints, endPoints, insidePoints,
                                                    outsidePoints);
                                 // The single contour beam is used only for one pipe cut
-                                // into exactly one piece, and only when both end settings
-                                // are non-zero; every other case cuts the start and end
-                                // sides separately.
+                                // into exactly one piece, and only when the start up/down
+                                // setting and both end settings are non-zero; every other
+                                // case cuts the start and end sides separately.
                                 if (pipes.Count == 1 &&
                                     pipes[0].cuttedPipes.Count == 1 &&
+                                    this.pluginData.startCBup != 0 &&
                                     this.pluginData.endCBup != 0 &&
                                     this.pluginData.endCBdown != 0)
                                 {

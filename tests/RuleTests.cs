@@ -149,6 +149,20 @@ namespace Tests
             Assert.Equal(new[] { 1, 0 }, new[] { beamMark, slabMark });
         }
 
+        [Fact]
+        public void BuildConnection_AtACornerOfThickPipesWhereTheFirstProbesMiss_ProbesTheOtherSides()
+        {
+            Beam before = Pipe(-1000, 0, profile: "D400");
+            Beam after = new Beam(new Point(0, 1500, 2900), new Point(0, 2500, 2900));
+            after.Profile.ProfileString = "D400";
+            after.Insert();
+            object concreteCurve = Enum.Parse(typeof(CSTubesinfloorslabsNetm063Plugin).GetNestedType("ConnectionType", BindingFlags.NonPublic), "ConcreteCurve");
+            object[] args = { new LevelChange { cuttedPipe = before, thickness = 200 }, new LevelChange { cuttedPipe = after, thickness = 200 }, concreteCurve, 300.0, new Connections() };
+            Call(Plugin(), "BuildConnection", args);
+            Assert.Equal(3, ((Connections)args[4]).partsForConnection.Count);
+            Assert.Equal(2, AllObjects().OfType<CutPlane>().Count());
+        }
+
         // .5
 
         [Fact]
@@ -195,6 +209,18 @@ namespace Tests
             }
             Call(Plugin(), "SortPipeCuts", new List<Pipes> { pipe });
             Assert.Equal(new double[] { 300, 200, 100 }, pipe.cuttedPipes.Cast<Beam>().Select(piece => piece.StartPoint.X));
+        }
+
+        [Fact]
+        public void ProjectPipesToLevel_KeepsThePiecesChainedFromTheRunStart_AndDropsADetachedOne()
+        {
+            Pipes pipe = new Pipes(Pipe(0, 3000), false);
+            Beam first = Pipe(0, 1000);
+            Beam chained = Pipe(1100, 1600);
+            Beam detached = Pipe(2200, 3000);
+            pipe.cuttedPipes.AddRange(new object[] { chained, detached, first });
+            Call(Plugin(), "ProjectPipesToLevel", new List<Pipes> { pipe }, 2900.0);
+            Assert.Equal(new object[] { first, chained }, pipe.cuttedPipes.ToArray());
         }
 
         // .6
@@ -252,6 +278,20 @@ namespace Tests
             Pipes pipe = new Pipes(Pipe(-300, 2700), false);
             Call(Plugin("topLevelLimit=5000", "bottomLevelLimit=0"), "FindSlabsAlongPipes", new List<Pipes> { pipe }, List(first, second));
             Assert.Equal(new object[] { second, first }, pipe.slabs.ToArray());
+        }
+
+        [Fact]
+        public void ApplyProfileCut_StartsTheCuttingBodyOutsideTheFaceItEntersBy()
+        {
+            ContourPlate slab = Slab(0, 1000);
+            Pipes pipe = new Pipes(Pipe(0, 1000), false);
+            pipe.slabs.Add(slab);
+            Type connectionType = typeof(CSTubesinfloorslabsNetm063Plugin).GetNestedType("ConnectionType", BindingFlags.NonPublic);
+            foreach (string face in new[] { "Top", "Bottom" })
+            {
+                Call(Plugin(), "ApplyProfileCut", pipe, 60.0, 40.0, 60.0, 1, new Point(500, 1500, 0), new Point(500, 1500, 2900), Enum.Parse(connectionType, face), new Point());
+            }
+            Assert.Equal(new double[] { 3001, 2960, 2799, 2840 }, AllObjects().OfType<BooleanPart>().SelectMany(cut => new[] { ((Beam)cut.OperativePart).StartPoint.Z, ((Beam)cut.OperativePart).EndPoint.Z }));
         }
 
         [Fact]
