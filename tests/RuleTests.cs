@@ -156,8 +156,7 @@ namespace Tests
             Beam after = new Beam(new Point(0, 1500, 2900), new Point(0, 2500, 2900));
             after.Profile.ProfileString = "D400";
             after.Insert();
-            object concreteCurve = Enum.Parse(typeof(CSTubesinfloorslabsNetm063Plugin).GetNestedType("ConnectionType", BindingFlags.NonPublic), "ConcreteCurve");
-            object[] args = { new LevelChange { cuttedPipe = before, thickness = 200 }, new LevelChange { cuttedPipe = after, thickness = 200 }, concreteCurve, 300.0, new Connections() };
+            object[] args = { new LevelChange { cuttedPipe = before, thickness = 200 }, new LevelChange { cuttedPipe = after, thickness = 200 }, ConnectionType("ConcreteCurve"), 300.0, new Connections() };
             Call(Plugin(), "BuildConnection", args);
             Assert.Equal(3, ((Connections)args[4]).partsForConnection.Count);
             Assert.Equal(2, AllObjects().OfType<CutPlane>().Count());
@@ -286,10 +285,9 @@ namespace Tests
             ContourPlate slab = Slab(0, 1000);
             Pipes pipe = new Pipes(Pipe(0, 1000), false);
             pipe.slabs.Add(slab);
-            Type connectionType = typeof(CSTubesinfloorslabsNetm063Plugin).GetNestedType("ConnectionType", BindingFlags.NonPublic);
             foreach (string face in new[] { "Top", "Bottom" })
             {
-                Call(Plugin(), "ApplyProfileCut", pipe, 60.0, 40.0, 60.0, 1, new Point(500, 1500, 0), new Point(500, 1500, 2900), Enum.Parse(connectionType, face), new Point());
+                Call(Plugin(), "ApplyProfileCut", pipe, 60.0, 40.0, 60.0, 1, new Point(500, 1500, 0), new Point(500, 1500, 2900), ConnectionType(face), new Point());
             }
             Assert.Equal(new double[] { 3001, 2960, 2799, 2840 }, AllObjects().OfType<BooleanPart>().SelectMany(cut => new[] { ((Beam)cut.OperativePart).StartPoint.Z, ((Beam)cut.OperativePart).EndPoint.Z }));
         }
@@ -300,7 +298,7 @@ namespace Tests
             Beam first = Pipe(0, 1000);
             Beam second = Pipe(2000, 1000);
             PluginBase plugin = Plugin();
-            object addPipes = Enum.Parse(plugin.GetType().GetNestedType("ConnectionType", BindingFlags.NonPublic), "AddPipes");
+            object addPipes = ConnectionType("AddPipes");
             object[] args = { new Point(1000, 1500, 2900), 50.0, List(first, second), first.Identifier.ID, new List<Pipes>(), addPipes, 0.0 };
             Call(plugin, "AddConnectedBeams", args);
             Pipes taken = Assert.Single((List<Pipes>)args[4]);
@@ -360,6 +358,12 @@ namespace Tests
         private static List<Pipes> Thick(params double[] thicknesses)
         {
             return thicknesses.Select(thickness => new Pipes(new Beam(), false) { thickness = thickness }).ToList();
+        }
+
+        /// <summary>A value of the plug-in's private ConnectionType, by its name.</summary>
+        private static object ConnectionType(string name)
+        {
+            return Enum.Parse(typeof(CSTubesinfloorslabsNetm063Plugin).GetNestedType("ConnectionType", BindingFlags.NonPublic), name);
         }
 
         private static IEnumerable<ModelObject> AllObjects()
