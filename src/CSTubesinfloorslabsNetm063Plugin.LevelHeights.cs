@@ -419,7 +419,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 ArrayList t = v.cuttedPipes;
                 // Pieces are sorted and then reversed for reversed pipes, so every cut list runs
                 // from the pipe's own start.
-                IComparer myComparer = new myPipeOrder();
+                IComparer myComparer = new BeamStartXComparer();
                 t.Sort(myComparer);
                 if (v.reverse)
                 {

@@ -170,7 +170,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     ArrayList lowerIntersections = solid.Intersect(lowerStart, lowerEnd);
                     this.RemoveDuplicatePoints(ref upperIntersections);
                     this.RemoveDuplicatePoints(ref lowerIntersections);
-                    IComparer comparer = new CSTubesinfloorslabsNetm063Plugin.myReverserClass();
+                    IComparer comparer = new CSTubesinfloorslabsNetm063Plugin.PointXDescendingComparer();
                     // After sorting, the first and last entries of each list are taken as the two
                     // edges the pipe crosses. The order upper first, lower first, lower last,
                     // upper last gives a closed outline around the crossing.

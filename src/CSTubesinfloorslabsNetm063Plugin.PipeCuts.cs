@@ -134,7 +134,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     {
                         RemoveDuplicatePoints(ref aP);
                         RemoveDuplicatePoints(ref aM);
-                        IComparer com = new myReverserClass();
+                        IComparer com = new PointXDescendingComparer();
                         aP.Sort(com);
                         aM.Sort(com);
 

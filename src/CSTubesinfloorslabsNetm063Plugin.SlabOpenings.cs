@@ -394,7 +394,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     RemoveDuplicatePoints(ref BVPa2);
                     bool emp = false;
                     HasMismatchedX(BVPa1, ref emp);
-                    myPointDistance theObjToSort = new myPointDistance();
+                    FarthestPointFirstComparer theObjToSort = new FarthestPointFirstComparer();
                     theObjToSort.startPoint = PBp;
                     // Sorting by distance from each start and then reversing puts the farthest
                     // point first in both lists, before they are merged.

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Resources;
 using System.Reflection;
-using System.Collections.Generic;
 using Tekla.Structures;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Catalogs;
@@ -17,7 +16,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 {
     public partial class CSTubesinfloorslabsNetm063Plugin : PluginBase
     {
-		public enum DetailDirrection
+		public enum DetailDirection
 		{
 			DIRECTION_AUTO = 7,
             DIRECTION_PLUS_X = 0,
@@ -238,7 +237,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 		/// <summary>
 		/// Orders points by X in descending order. For example, X values 5, 9, 1 sort to 9, 5, 1.
 		/// </summary>
-		public class myReverserClass : IComparer 
+		public class PointXDescendingComparer : IComparer 
 		{   
 			int IComparer.Compare( Object p1, Object p2 )
 			{
@@ -249,11 +248,11 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 				{
 					return 1;
 				}
-				else if ((((Tekla.Structures.Geometry3d.Point)p1).X) == (((Tekla.Structures.Geometry3d.Point)p2).X))
+				else if (len1 == len2)
 				{
 					return 0;
 				}
-				else if ((((Tekla.Structures.Geometry3d.Point)p1).X) > (((Tekla.Structures.Geometry3d.Point)p2).X))
+				else if (len1 > len2)
 				{
 					return -1;
 				}
@@ -264,7 +263,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 		/// Orders points by distance from startPoint, farthest first. startPoint must be set before
 		/// sorting.
 		/// </summary>
-		public class myPointDistance : IComparer
+		public class FarthestPointFirstComparer : IComparer
 		{
             public Tekla.Structures.Geometry3d.Point startPoint;
 			int IComparer.Compare(Object p1, Object p2 )
@@ -276,11 +275,11 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 				{
 					return 1;
 				}
-				else if ((cs_net_lib.Compare.EQ(Tekla.Structures.Geometry3d.Distance.PointToPoint((Tekla.Structures.Geometry3d.Point)p1, startPoint), Tekla.Structures.Geometry3d.Distance.PointToPoint((Tekla.Structures.Geometry3d.Point)p2, startPoint))))
+				else if (cs_net_lib.Compare.EQ(len1, len2))
 				{
 					return 0;
 				}
-				else if ((Tekla.Structures.Geometry3d.Distance.PointToPoint((Tekla.Structures.Geometry3d.Point)p1, startPoint)) > (Tekla.Structures.Geometry3d.Distance.PointToPoint((Tekla.Structures.Geometry3d.Point)p2, startPoint)))
+				else if (len1 > len2)
 				{
 					return -1;
 				}
@@ -290,7 +289,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 		/// <summary>
 		/// Orders beams by start point X in ascending order.
 		/// </summary>
-		public class myPipeOrder : IComparer 
+		public class BeamStartXComparer : IComparer 
 		{   
 			int IComparer.Compare( Object p1, Object p2 )
 			{
@@ -300,11 +299,11 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 				{
 					return 1;
 				}
-				else if ((((Tekla.Structures.Model.Beam)p1).StartPoint.X) == (((Tekla.Structures.Model.Beam)p2).StartPoint.X))
+				else if (len1 == len2)
 				{
 					return 0;
 				}
-				else if ((((Tekla.Structures.Model.Beam)p1).StartPoint.X) < (((Tekla.Structures.Model.Beam)p2).StartPoint.X))
+				else if (len1 < len2)
 				{
 					return -1;
 				}
@@ -328,9 +327,9 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 				allConnectedBeams.Add(secondary);
             }
 
-            if (((Tekla.Structures.Model.ModelObject)assembly.GetMainPart()) as Tekla.Structures.Model.Beam != null)
-                if (!allConnectedBeams.Contains(((Tekla.Structures.Model.ModelObject)assembly.GetMainPart()) as Tekla.Structures.Model.Beam))
-                    allConnectedBeams.Add(((Tekla.Structures.Model.ModelObject)assembly.GetMainPart()) as Tekla.Structures.Model.Beam);
+            if (assembly.GetMainPart() as Tekla.Structures.Model.Beam != null)
+                if (!allConnectedBeams.Contains(assembly.GetMainPart() as Tekla.Structures.Model.Beam))
+                    allConnectedBeams.Add(assembly.GetMainPart() as Tekla.Structures.Model.Beam);
 			
 			System.Collections.ArrayList subAssemblies = assembly.GetSubAssemblies();
 			

@@ -313,12 +313,12 @@ namespace Tests
         public void Comparers_XDescending_FarthestFirst_StartXAscending()
         {
             ArrayList points = List(new Point(5, 0, 0), new Point(9, 0, 0), new Point(1, 0, 0));
-            points.Sort(new CSTubesinfloorslabsNetm063Plugin.myReverserClass());
+            points.Sort(new CSTubesinfloorslabsNetm063Plugin.PointXDescendingComparer());
             Assert.Equal(new double[] { 9, 5, 1 }, points.Cast<Point>().Select(point => point.X));
-            points.Sort(new CSTubesinfloorslabsNetm063Plugin.myPointDistance { startPoint = new Point(4, 0, 0) });
+            points.Sort(new CSTubesinfloorslabsNetm063Plugin.FarthestPointFirstComparer { startPoint = new Point(4, 0, 0) });
             Assert.Equal(new double[] { 9, 1, 5 }, points.Cast<Point>().Select(point => point.X));
             ArrayList beams = List(new Beam(new Point(5, 0, 0), new Point(0, 0, 0)), new Beam(new Point(1, 0, 0), new Point(0, 0, 0)));
-            beams.Sort(new CSTubesinfloorslabsNetm063Plugin.myPipeOrder());
+            beams.Sort(new CSTubesinfloorslabsNetm063Plugin.BeamStartXComparer());
             Assert.Equal(new double[] { 1, 5 }, beams.Cast<Beam>().Select(beam => beam.StartPoint.X));
         }
 
