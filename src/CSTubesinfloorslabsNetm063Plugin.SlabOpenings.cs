@@ -75,7 +75,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
             double val7 = pluginData.h1;
 
-            if ((int)E == 0)
+            if (E == pipeSlabExit.start)
             { //wyjscie posrednie
                 val1 = pluginData.v1;
 
@@ -213,16 +213,16 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     {
                         P2Rp = new Point((P1Rp.X + P1Rn3.X) / 2, (P1Rp.Y + P1Rn3.Y) / 2, Z_point - val3);
                     }
-                    Beam eee2 = new Beam(Inter11, P2Rp);
+                    Beam cutBeam = new Beam(Inter11, P2Rp);
                     // The box width is the sum of both side offsets and its height is h1. The int
                     // casts truncate, so wl 40.7 and wr 60 give width 100.
-                    double aa = (Math.Abs(val6) + Math.Abs(val5));
-                    eee2.Profile.ProfileString = (int)aa + StringResourceLoader.GetString(955) + (int)val7;
+                    double boxWidth = (Math.Abs(val6) + Math.Abs(val5));
+                    cutBeam.Profile.ProfileString = (int)boxWidth + StringResourceLoader.GetString(955) + (int)val7;
                     // Centring the profile on both axes lets the box span the midpoint between the
                     // left and right corners.
-                    eee2.Position.Plane = Position.PlaneEnum.MIDDLE;
-                    eee2.Position.Depth = Position.DepthEnum.MIDDLE;
-                    cs_net_lib.Model.PartCut(X, eee2);
+                    cutBeam.Position.Plane = Position.PlaneEnum.MIDDLE;
+                    cutBeam.Position.Depth = Position.DepthEnum.MIDDLE;
+                    cs_net_lib.Model.PartCut(X, cutBeam);
                     // This path returns without the d_ext trim below.
                     return;
                 }
@@ -285,13 +285,13 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
             {
                 P2R01 = new Point((P1Rn2.X + P1R2.X) / 2, (P1Rn2.Y + P1R2.Y) / 2, Z_point1 - val3);
             }
-            // Temporary beam "eee21" cuts X
-            Beam eee21 = new Beam(Inter2, P2R01);
-            double aa1 = Math.Abs(val6) + Math.Abs(val5);
-            eee21.Profile.ProfileString = (int)aa1 + StringResourceLoader.GetString(955) + (int)val7;
-            eee21.Position.Plane = Position.PlaneEnum.MIDDLE;
-            eee21.Position.Depth = Position.DepthEnum.MIDDLE;
-            cs_net_lib.Model.PartCut(X, eee21);
+            // The temporary beam cutBeam1 cuts X
+            Beam cutBeam1 = new Beam(Inter2, P2R01);
+            double boxWidth1 = Math.Abs(val6) + Math.Abs(val5);
+            cutBeam1.Profile.ProfileString = (int)boxWidth1 + StringResourceLoader.GetString(955) + (int)val7;
+            cutBeam1.Position.Plane = Position.PlaneEnum.MIDDLE;
+            cutBeam1.Position.Depth = Position.DepthEnum.MIDDLE;
+            cs_net_lib.Model.PartCut(X, cutBeam1);
 
             // If d_ext is given, the pipe is trimmed where it meets a plane offset d_ext in -Y
             // from P1. Only the end nearer to AS moves, and nothing is trimmed when both ends are
@@ -330,31 +330,31 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 Pipes item = pipesList[i];
                 for (int k = 0; k < item.cuttedPipes.Count; k++)
                 {
-                    Beam elementI = item.cuttedPipes[k] as Beam;
-                    Pipes.Intersection tmpIntrsEle = new Pipes.Intersection();
-                    Beam PB = elementI;
-                    ArrayList Slab_Assemlies = item.slabs;
-                    ArrayList Beam_Assemlies = item.cutOutBox;
+                    Beam cuttedPipe = item.cuttedPipes[k] as Beam;
+                    Pipes.Intersection intersection = new Pipes.Intersection();
+                    ArrayList slabs = item.slabs;
+                    ArrayList cutOutBoxes = item.cutOutBox;
                     // Found intersections are appended to item.cutOutBox through the shared
                     // ArrayList reference.
-                    CollectPipeSlabIntersections(PB, Slab_Assemlies, ref Beam_Assemlies, ref tmpIntrsEle);
+                    CollectPipeSlabIntersections(cuttedPipe, slabs, ref cutOutBoxes, ref intersection);
                     if (item.reverse)
                     {
-                        tmpIntrsEle.collision.Reverse();
+                        intersection.collision.Reverse();
                     }
                 }
             }
         }
 
         /// <summary>
-        /// For each part in BV, this adds the pipe's intersection points with that part to
-        /// B2.collision. B2 is then added to B once for every part that meets the pipe.
+        /// For each part in slabs, this adds the pipe's intersection points with that part to
+        /// intersection.collision. intersection is then added to cutOutBoxes once for every part
+        /// that meets the pipe.
         /// </summary>
-        void CollectPipeSlabIntersections(Beam PB, ArrayList BV, ref ArrayList B, ref Pipes.Intersection B2)
+        void CollectPipeSlabIntersections(Beam pipe, ArrayList slabs, ref ArrayList cutOutBoxes, ref Pipes.Intersection intersection)
         {
-            PB.Select();
-            Point PBp = new Point(PB.StartPoint.X, PB.StartPoint.Y, PB.StartPoint.Z);
-            Point PBp1 = new Point(PB.EndPoint.X, PB.EndPoint.Y, PB.EndPoint.Z);
+            pipe.Select();
+            Point PBp = new Point(pipe.StartPoint.X, pipe.StartPoint.Y, pipe.StartPoint.Z);
+            Point PBp1 = new Point(pipe.EndPoint.X, pipe.EndPoint.Y, pipe.EndPoint.Z);
             Vector v22 = new Vector(PBp1 - PBp);
             double dist = Distance.PointToPoint(PBp1, PBp);
             // v22 is half the pipe length, so P1 below is the pipe midpoint.
@@ -366,15 +366,15 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
             // still be found.
             ExtendSegment(ref PBp, ref PBp1, IncLen);
 
-            for (int i = 0; i < BV.Count; i++)
+            for (int i = 0; i < slabs.Count; i++)
             {
-                Part BV_a = BV[i] as Part;
-                BV_a.Select();
-                Solid SlabSol1 = BV_a.GetSolid();
+                Part slab = slabs[i] as Part;
+                slab.Select();
+                Solid SlabSol1 = slab.GetSolid();
                 ArrayList BVPa1 = new ArrayList();
                 ArrayList BVPa2 = new ArrayList();
                 ArrayList BVPa3 = new ArrayList();
-                Point P1 = new Point(PB.StartPoint.X + v22.X, PB.StartPoint.Y + v22.Y, PB.StartPoint.Z + v22.Z);
+                Point P1 = new Point(pipe.StartPoint.X + v22.X, pipe.StartPoint.Y + v22.Y, pipe.StartPoint.Z + v22.Z);
                 // The slab's bounding-box diagonal is long enough that the extended line passes
                 // fully through the slab.
                 double mp1 = Distance.PointToPoint(SlabSol1.MinimumPoint, SlabSol1.MaximumPoint);
@@ -394,13 +394,13 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     RemoveDuplicatePoints(ref BVPa2);
                     bool emp = false;
                     HasMismatchedX(BVPa1, ref emp);
-                    FarthestPointFirstComparer theObjToSort = new FarthestPointFirstComparer();
-                    theObjToSort.startPoint = PBp;
+                    FarthestPointFirstComparer distanceComparer = new FarthestPointFirstComparer();
+                    distanceComparer.startPoint = PBp;
                     // Sorting by distance from each start and then reversing puts the farthest
                     // point first in both lists, before they are merged.
-                    BVPa1.Sort(theObjToSort);
-                    theObjToSort.startPoint = PBpLinePontN;
-                    BVPa2.Sort(theObjToSort);
+                    BVPa1.Sort(distanceComparer);
+                    distanceComparer.startPoint = PBpLinePontN;
+                    BVPa2.Sort(distanceComparer);
                     BVPa1.Reverse();
                     BVPa2.Reverse();
                     MergeEndpointPoints(ref BVPa1, BVPa2);
@@ -414,12 +414,12 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 foreach (Point collisionPoint in BVPa1)
                 {
                     // Points already collected from an earlier slab are not added again.
-                    if (!B2.collision.Contains(collisionPoint)) { B2.collision.Add(collisionPoint); }
+                    if (!intersection.collision.Contains(collisionPoint)) { intersection.collision.Add(collisionPoint); }
                 }
 
-                B2.cuttedPipe = PB;
-                B2.slab = BV_a;
-                B.Add(B2);
+                intersection.cuttedPipe = pipe;
+                intersection.slab = slab;
+                cutOutBoxes.Add(intersection);
             }
         }
 
@@ -493,24 +493,24 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         /// <summary>
         /// Remove from the second list the parts whose ids are in the first list
         /// </summary>
-        /// <param name="fBuildingBeamsAndPlates">list of beams whose ids are removed</param>
-        /// <param name="fBeams">list of parts to remove from</param>
-        void RemoveDuplicateParts(ArrayList fBuildingBeamsAndPlates, ref ArrayList fBeams)
+        /// <param name="beamsToRemove">list of beams whose ids are removed</param>
+        /// <param name="parts">list of parts to remove from</param>
+        void RemoveDuplicateParts(ArrayList beamsToRemove, ref ArrayList parts)
         {
-            for (int intList = 0; intList < fBuildingBeamsAndPlates.Count; intList++)
+            for (int intList = 0; intList < beamsToRemove.Count; intList++)
             {
                 // Each entry of the first list is read as a Beam.
-                int Id1 = (fBuildingBeamsAndPlates[intList] as Beam).Identifier.ID;
-                for (int fInt = 0; fInt < fBeams.Count; fInt++)
+                int Id1 = (beamsToRemove[intList] as Beam).Identifier.ID;
+                for (int fInt = 0; fInt < parts.Count; fInt++)
                 {
-                    Part currentPart_A = fBeams[fInt] as Part;
+                    Part currentPart_A = parts[fInt] as Part;
 
                     int Id2 = currentPart_A.Identifier.ID;
                     if (Id1 == Id2)
                     {
                         // Only the first part with a matching ID is removed, which is why the loop
                         // breaks here.
-                        fBeams.Remove(currentPart_A);
+                        parts.Remove(currentPart_A);
                         break;
                     }
                 }
