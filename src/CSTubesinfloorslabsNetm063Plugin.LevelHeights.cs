@@ -22,36 +22,36 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
     {
         private void BuildCollisionPoints(ref ArrayList cross, double anglePipe, List<double> downEdgeValues, double downAngle, List<double> upEdgeValues, ref List<Pipes> partPipes, Point p1, Point p2, double h, ref List<double> addedValuesFlag)
         {
-            ArrayList crossesISNULL = new ArrayList();
-            ArrayList pointsISNULL = new ArrayList();
+            ArrayList crossings = new ArrayList();
+            ArrayList stepPoints = new ArrayList();
             for (int i = 0; i < cross.Count; i++)
             {
-                ArrayList pList = cross[i] as ArrayList;
-                if (pList.Count == 0)
+                ArrayList group = cross[i] as ArrayList;
+                if (group.Count == 0)
                     continue;
-                LevelChange first = pList[0] as LevelChange;
-                LevelChange last = pList[pList.Count - 1] as LevelChange;
+                LevelChange first = group[0] as LevelChange;
+                LevelChange last = group[group.Count - 1] as LevelChange;
                 if (first.collision.Count == 2)
                 {
                     Point reference;
                     // A two-point collision is ordered so that its point nearer the previous
                     // crossing (or p1 for the first group) comes first. This keeps the crossing
                     // list running in the direction of travel.
-                    if (crossesISNULL.Count != 0)
-                        reference = crossesISNULL[crossesISNULL.Count - 1] as Point;
+                    if (crossings.Count != 0)
+                        reference = crossings[crossings.Count - 1] as Point;
                     else
                         reference = p1;
                     double distFirst = Distance.PointToPoint(reference, first.collision[0] as Point);
                     double distSecond = Distance.PointToPoint(reference, first.collision[1] as Point);
                     if (distFirst < distSecond)
                     {
-                        crossesISNULL.Add(first.collision[0] as Point);
-                        crossesISNULL.Add(first.collision[1] as Point);
+                        crossings.Add(first.collision[0] as Point);
+                        crossings.Add(first.collision[1] as Point);
                     }
                     else
                     {
-                        crossesISNULL.Add(first.collision[1] as Point);
-                        crossesISNULL.Add(first.collision[0] as Point);
+                        crossings.Add(first.collision[1] as Point);
+                        crossings.Add(first.collision[0] as Point);
                     }
                 }
                 else
@@ -59,30 +59,30 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     // A group with any other number of collision points contributes its first
                     // piece's points and, if there are more pieces, its last piece's points, in
                     // the order they are stored.
-                    crossesISNULL.AddRange(first.collision);
-                    if (pList.Count != 1)
-                        crossesISNULL.AddRange(last.collision);
+                    crossings.AddRange(first.collision);
+                    if (group.Count != 1)
+                        crossings.AddRange(last.collision);
                 }
             }
             int lastCount = 0;
             int lastCountFlag = 0;
             Pipes lastPipe;
-            Beam lp;
+            Beam firstPiece;
             // The point list starts at the run's start, which is the end point of the first cut
             // piece when the pipe is reversed. Select() loads the piece from the model before its
             // points are read.
             if (partPipes.Count != 0)
             {
                 lastPipe = partPipes[0];
-                lp = lastPipe.cuttedPipes[0] as Beam;
-                lp.Select();
+                firstPiece = lastPipe.cuttedPipes[0] as Beam;
+                firstPiece.Select();
                 if (lastPipe.reverse)
                 {
-                    pointsISNULL.Add(lp.EndPoint);
+                    stepPoints.Add(firstPiece.EndPoint);
                 }
                 else
                 {
-                    pointsISNULL.Add(lp.StartPoint);
+                    stepPoints.Add(firstPiece.StartPoint);
                 }
             }
             if (cross.Count != 0)
@@ -92,31 +92,31 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
             // Crossings are consumed in pairs, and each pair becomes its midpoint. For example,
             // (0,0,0) and (100,0,0) give (50,0,0). An odd one left at the end is used as it is.
-            for (int i = 0; i < crossesISNULL.Count; i += 2)
+            for (int i = 0; i < crossings.Count; i += 2)
             {
                 // When the first group has two collision points, its first crossing is taken on
                 // its own, unless it coincides with the run's start point. The index is then
                 // shifted by one, so the pairing that follows starts at the second crossing.
                 if (lastCount == 2 && lastCountFlag == 0)
                 {
-                    if (Distance.PointToPoint(pointsISNULL[0] as Point, crossesISNULL[i] as Point) != 0) pointsISNULL.Add(crossesISNULL[i]);
+                    if (Distance.PointToPoint(stepPoints[0] as Point, crossings[i] as Point) != 0) stepPoints.Add(crossings[i]);
                     i++;
                     lastCountFlag = 1;
                 }
-                if (i + 1 != crossesISNULL.Count)
+                if (i + 1 != crossings.Count)
                 {
-                    Point t_point1 = crossesISNULL[i] as Point;
-                    Point t_point2 = crossesISNULL[i + 1] as Point;
+                    Point t_point1 = crossings[i] as Point;
+                    Point t_point2 = crossings[i + 1] as Point;
                     Vector t_v_vector = new Vector(t_point2 - t_point1);
                     double t_d = Distance.PointToPoint(t_point1, t_point2);
                     t_d /= 2;
                     t_v_vector.Normalize(t_d);
                     Point t_point = new Point(t_point1.X + t_v_vector.X, t_point1.Y + t_v_vector.Y, t_point1.Z + t_v_vector.Z);
-                    pointsISNULL.Add(t_point);
+                    stepPoints.Add(t_point);
                 }
                 else
                 {
-                    pointsISNULL.Add(crossesISNULL[i]);
+                    stepPoints.Add(crossings[i]);
                 }
             }
             // The run's end point is appended only when it differs from the last point already
@@ -126,65 +126,63 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 //Last cutting
                 lastPipe = partPipes[partPipes.Count - 1];
 
-                Beam lcBeam = lastPipe.cuttedPipes[lastPipe.cuttedPipes.Count - 1] as Beam;
-                lcBeam.Select();
+                Beam lastPiece = lastPipe.cuttedPipes[lastPipe.cuttedPipes.Count - 1] as Beam;
+                lastPiece.Select();
 
-                Point lastPoint = pointsISNULL[pointsISNULL.Count - 1] as Point;
+                Point lastPoint = stepPoints[stepPoints.Count - 1] as Point;
 
                 if (lastPipe.reverse)
                 {
-                    if (Distance.PointToPoint(lastPoint, lcBeam.StartPoint) != 0)
-                        pointsISNULL.Add(lcBeam.StartPoint);
+                    if (Distance.PointToPoint(lastPoint, lastPiece.StartPoint) != 0)
+                        stepPoints.Add(lastPiece.StartPoint);
                 }
                 else
                 {
-                    if (Distance.PointToPoint(lastPoint, lcBeam.EndPoint) != 0)
-                        pointsISNULL.Add(lcBeam.EndPoint);
+                    if (Distance.PointToPoint(lastPoint, lastPiece.EndPoint) != 0)
+                        stepPoints.Add(lastPiece.EndPoint);
                 }
             }
 
             for (int i = 0; i < cross.Count; i++)
             {
-                ArrayList bList = cross[i] as ArrayList;
-                #region b
-                // pointsISNULL must hold at least cross.Count + 1 points here; entries i and i + 1
+                ArrayList group = cross[i] as ArrayList;
+                // stepPoints must hold at least cross.Count + 1 points here; entries i and i + 1
                 // bound group i, and the distances from them to the group's outer cut ends are
                 // added as extra length.
-                Point tans = pointsISNULL[i] as Point;
-                Point tene = pointsISNULL[i + 1] as Point;
-                if (bList.Count != 0)
+                Point groupStart = stepPoints[i] as Point;
+                Point groupEnd = stepPoints[i + 1] as Point;
+                if (group.Count != 0)
                 {
-                    LevelChange ws = bList[0] as LevelChange;
-                    LevelChange we = bList[bList.Count - 1] as LevelChange;
-                    Beam bws = ws.cuttedPipe as Beam;
-                    Beam bwe = we.cuttedPipe as Beam;
-                    if (ws.reverse)
+                    LevelChange firstChange = group[0] as LevelChange;
+                    LevelChange lastChange = group[group.Count - 1] as LevelChange;
+                    Beam firstCut = firstChange.cuttedPipe as Beam;
+                    Beam lastCut = lastChange.cuttedPipe as Beam;
+                    if (firstChange.reverse)
                     {
-                        ws.addedLengthTotal += Distance.PointToPoint(tans, bws.EndPoint);
-                        ws.addedLength.Add(Distance.PointToPoint(tans, bws.EndPoint));
+                        firstChange.addedLengthTotal += Distance.PointToPoint(groupStart, firstCut.EndPoint);
+                        firstChange.addedLength.Add(Distance.PointToPoint(groupStart, firstCut.EndPoint));
                     }
                     else
                     {
-                        ws.addedLengthTotal += Distance.PointToPoint(tans, bws.StartPoint);
-                        ws.addedLength.Add(Distance.PointToPoint(tans, bws.StartPoint));
+                        firstChange.addedLengthTotal += Distance.PointToPoint(groupStart, firstCut.StartPoint);
+                        firstChange.addedLength.Add(Distance.PointToPoint(groupStart, firstCut.StartPoint));
                     }
-                    if (we.reverse)
+                    if (lastChange.reverse)
                     {
-                        we.addedLengthTotal += Distance.PointToPoint(tene, bwe.StartPoint);
-                        we.addedLength.Add(Distance.PointToPoint(tene, bwe.StartPoint));
+                        lastChange.addedLengthTotal += Distance.PointToPoint(groupEnd, lastCut.StartPoint);
+                        lastChange.addedLength.Add(Distance.PointToPoint(groupEnd, lastCut.StartPoint));
                     }
                     else
                     {
-                        we.addedLengthTotal += Distance.PointToPoint(tene, bwe.EndPoint);
-                        we.addedLength.Add(Distance.PointToPoint(tene, bwe.EndPoint));
+                        lastChange.addedLengthTotal += Distance.PointToPoint(groupEnd, lastCut.EndPoint);
+                        lastChange.addedLength.Add(Distance.PointToPoint(groupEnd, lastCut.EndPoint));
                     }
                 }
-                #endregion
             }
-            FillLevelHeights(ref cross, ref pointsISNULL, ref partPipes, ref downEdgeValues, ref upEdgeValues, anglePipe, downAngle, h, ref addedValuesFlag);
+            FillLevelHeights(ref cross, ref stepPoints, ref partPipes, ref downEdgeValues, ref upEdgeValues, anglePipe, downAngle, h, ref addedValuesFlag);
         }
 
-        private void FillLevelHeights(ref ArrayList cs, ref ArrayList csl, ref List<Pipes> pipes, ref List<double> downEdgeValues, ref List<double> upEdgeValues, double angle, double downangle, double h, ref List<double> addedValuesFlag)
+        private void FillLevelHeights(ref ArrayList cs, ref ArrayList stepPoints, ref List<Pipes> pipes, ref List<double> downEdgeValues, ref List<double> upEdgeValues, double angle, double downangle, double h, ref List<double> addedValuesFlag)
         {
             // n is the rounded-up half and mdn the rounded-down half of cs.Count - 1. For example,
             // cs.Count = 6 gives l = 5, n = 3 and mdn = 2.
@@ -192,13 +190,11 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
             int n = l / 2;
             int mdn = l / 2;
             int rd = l % 2;
-            int flagTempEven = 1;
-            if (rd == flagTempEven)
+            if (rd == 1)
             {
-                int temp = n + 1;
-                n = temp;
+                n = n + 1;
             }
-            ComputeLevels(cs, csl, downEdgeValues, upEdgeValues, h, n, mdn, addedValuesFlag, angle, downangle);
+            ComputeLevels(cs, stepPoints, downEdgeValues, upEdgeValues, h, n, mdn, addedValuesFlag, angle, downangle);
             // After the inner levels are computed, the list is bracketed by the start level at
             // index 0 and the end level at the last index.
             addedValuesFlag.Insert(0, angle);
@@ -220,18 +216,18 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
         private void ComputeInterpolatedLevels(ArrayList cs, ArrayList csl, double angle, ref List<double> dnp, ref List<double> upp, double downAngle, double height, int n, int mdn, ref List<double> hrVal)
         {
-            int tEVEN = cs.Count - 1;
+            int innerCount = cs.Count - 1;
             int n1;
             int n2;
-            if (tEVEN % 2 == 0)
+            if (innerCount % 2 == 0)
             {
-                n1 = tEVEN / 2;
-                n2 = (tEVEN / 2);
+                n1 = innerCount / 2;
+                n2 = (innerCount / 2);
             }
             else
             {
-                n1 = ((tEVEN / 2) + 1);
-                n2 = (tEVEN / 2);
+                n1 = ((innerCount / 2) + 1);
+                n2 = (innerCount / 2);
             }
 
             int final = ((n1 - dnp.Count) + (n2 - upp.Count));
@@ -302,12 +298,12 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
             // The final order is down values, then interpolated values, then up values, so the
             // levels run from the start of the pipe to its end.
-            List<double> moReadNaz = new List<double>();
-            moReadNaz.AddRange(dnp);
-            moReadNaz.AddRange(hrVal);
-            moReadNaz.AddRange(upp);
+            List<double> orderedLevels = new List<double>();
+            orderedLevels.AddRange(dnp);
+            orderedLevels.AddRange(hrVal);
+            orderedLevels.AddRange(upp);
             hrVal.Clear();
-            hrVal.AddRange(moReadNaz);
+            hrVal.AddRange(orderedLevels);
         }
 
         private void CopyLevelValues(List<double> dnp, List<double> upp, int mdn, int n, ArrayList cs, ref List<double> hrVal)
@@ -370,118 +366,115 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
         private double GetSlopeOffset(double height)
         {
-            double cloud = 0;
+            double offset = 0;
             // Selection 0 gives -height / 2, 1 gives 0 and 2 gives +height / 2. Any other value
             // gives 0. For example, height 200 with selection 0 gives -100.
             switch (pluginData.j_slopesCB2)
             {
                 case 0:
                     {
-                        cloud = -1 * (height / 2);
+                        offset = -1 * (height / 2);
                         break;
                     }
                 case 1:
                     {
-                        cloud = 0;
+                        offset = 0;
                         break;
                     }
                 case 2:
                     {
-                        cloud = (height / 2);
+                        offset = (height / 2);
                         break;
                     }
             }
-            return cloud;
+            return offset;
         }
 
         // Check if all elements have the same value
-        private bool ContainsValue(List<double> l, double d)
+        private bool AllValuesEqual(List<double> values, double value)
         {
             // An empty list returns true.
-            bool g = true;
-            for (int h = 0; h < l.Count; h++)
+            for (int h = 0; h < values.Count; h++)
             {
-                double t = l[h];
-                double t2 = d;
-                if (t != t2)
+                if (values[h] != value)
                 {
                     return false;
                 }
             }
-            return g;
+            return true;
         }
 
-        private void SortPipeCuts(ref List<Pipes> p)
+        private void SortPipeCuts(ref List<Pipes> pipes)
         {
-            for (int i = 0; i < p.Count; i++)
+            for (int i = 0; i < pipes.Count; i++)
             {
-                Pipes v = p[i];
-                ArrayList t = v.cuttedPipes;
+                Pipes pipe = pipes[i];
+                ArrayList pieces = pipe.cuttedPipes;
                 // Pieces are sorted and then reversed for reversed pipes, so every cut list runs
                 // from the pipe's own start.
-                IComparer myComparer = new BeamStartXComparer();
-                t.Sort(myComparer);
-                if (v.reverse)
+                IComparer comparer = new BeamStartXComparer();
+                pieces.Sort(comparer);
+                if (pipe.reverse)
                 {
-                    t.Reverse();
+                    pieces.Reverse();
                 }
             }
         }
 
-        private void ProjectPipesToLevel(ref List<Pipes> partPipes, double heigher)
+        private void ProjectPipesToLevel(ref List<Pipes> partPipes, double level)
         {
             UI.DrawPlane(StringResourceLoader.GetString(889));
-            ArrayList t = new ArrayList();
+            ArrayList chain = new ArrayList();
             for (int i = 0; i < partPipes.Count; i++)
             {
-                Pipes p = partPipes[i];
+                Pipes pipe = partPipes[i];
 
                 // Main
-                Beam orgniP = p.pipe as Beam;
-                // The pipe's run start is projected onto the level heigher. The cut piece whose
+                Beam originalPipe = pipe.pipe as Beam;
+                // The pipe's run start is projected onto the level. The cut piece whose
                 // start lies closest to this point begins the chain.
                 Point pointMain = new Point();
                 double minDist = 1;
-                Beam cuted = new Beam();
-                for (int j = 0; j < p.cuttedPipes.Count; j++)
+                Beam piece = new Beam();
+                for (int j = 0; j < pipe.cuttedPipes.Count; j++)
                 {
-                    cuted = p.cuttedPipes[0] as Beam;
+                    piece = pipe.cuttedPipes[0] as Beam;
                     break;
                 }
-                if (p.reverse)
+                if (pipe.reverse)
                 {
-                    pointMain = new Point(orgniP.EndPoint);
-                    pointMain.Z = heigher;
-                    minDist = Distance.PointToPoint(pointMain, cuted.EndPoint);
+                    pointMain = new Point(originalPipe.EndPoint);
+                    pointMain.Z = level;
+                    minDist = Distance.PointToPoint(pointMain, piece.EndPoint);
                 }
                 else
                 {
-                    pointMain = new Point(orgniP.StartPoint);
-                    pointMain.Z = heigher;
-                    minDist = Distance.PointToPoint(pointMain, cuted.StartPoint);
+                    pointMain = new Point(originalPipe.StartPoint);
+                    pointMain.Z = level;
+                    minDist = Distance.PointToPoint(pointMain, piece.StartPoint);
                 }
-                for (int j = 0; j < p.cuttedPipes.Count; j++)
+                for (int j = 0; j < pipe.cuttedPipes.Count; j++)
                 {
-                    cuted = p.cuttedPipes[j] as Beam;
-                    if (p.reverse)
+                    piece = pipe.cuttedPipes[j] as Beam;
+                    if (pipe.reverse)
                     {
-                        if (minDist > Distance.PointToPoint(pointMain, cuted.EndPoint))
+                        if (minDist > Distance.PointToPoint(pointMain, piece.EndPoint))
                         {
-                            minDist = Distance.PointToPoint(pointMain, cuted.EndPoint);
+                            minDist = Distance.PointToPoint(pointMain, piece.EndPoint);
                         }
                     }
-                    else if (minDist > Distance.PointToPoint(pointMain, cuted.StartPoint))
+                    else if (minDist > Distance.PointToPoint(pointMain, piece.StartPoint))
                     {
-                        minDist = Distance.PointToPoint(pointMain, cuted.StartPoint);
+                        minDist = Distance.PointToPoint(pointMain, piece.StartPoint);
                     }
                 }
-                for (int k = 0; k < p.cuttedPipes.Count; k++)
+                for (int k = 0; k < pipe.cuttedPipes.Count; k++)
                 {
-                    Beam cut = p.cuttedPipes[k] as Beam;
+                    Beam cut = pipe.cuttedPipes[k] as Beam;
                     Point startP = new Point();
                     Point endP = new Point();
 
-                    if (p.reverse)
+                    if (pipe.reverse)
                     {
                         startP = cut.EndPoint;
                         endP = cut.StartPoint;
@@ -494,87 +487,86 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
                     // A 1-unit tolerance over the smallest distance is used to pick the first
                     // piece. Only pieces reached by chaining from it are kept, because the list is
-                    // cleared and refilled from t.
+                    // cleared and refilled from chain.
                     if (Distance.PointToPoint(pointMain, startP) < minDist + 1)
                     {
-                        t.Add(cut);
-                        p.cuttedPipes.Remove(cut);
-                        CollectNearbyBeams(ref t, ref endP, ref p.cuttedPipes, p.reverse);
+                        chain.Add(cut);
+                        pipe.cuttedPipes.Remove(cut);
+                        CollectNearbyBeams(ref chain, ref endP, ref pipe.cuttedPipes, pipe.reverse);
                         break;
                     }
                 }
-                p.cuttedPipes.Clear();
-                p.cuttedPipes.AddRange(t);
+                pipe.cuttedPipes.Clear();
+                pipe.cuttedPipes.AddRange(chain);
 
-                t.Clear();
+                chain.Clear();
             }
         }
 
-        private void CollectNearbyBeams(ref ArrayList a, ref Point b, ref ArrayList c, bool reverse)
+        private void CollectNearbyBeams(ref ArrayList chain, ref Point chainEnd, ref ArrayList pieces, bool reverse)
         {
-            Point p1 = new Point();
-            Point p2 = new Point();
+            Point pieceStart = new Point();
+            Point pieceEnd = new Point();
             bool linked = false;
-            for (int i = 0; i < c.Count; i++)
+            for (int i = 0; i < pieces.Count; i++)
             {
-                Beam bm = c[i] as Beam;
+                Beam piece = pieces[i] as Beam;
                 if (reverse)
                 {
-                    p1 = bm.EndPoint;
-                    p2 = bm.StartPoint;
+                    pieceStart = piece.EndPoint;
+                    pieceEnd = piece.StartPoint;
                 }
                 else
                 {
-                    p1 = bm.StartPoint;
-                    p2 = bm.EndPoint;
+                    pieceStart = piece.StartPoint;
+                    pieceEnd = piece.EndPoint;
                 }
                 // A piece is linked when its start lies within 300 of the current end. Only the
                 // first match is taken on each pass.
-                if (Distance.PointToPoint(b, p1) < 300)
+                if (Distance.PointToPoint(chainEnd, pieceStart) < 300)
                 {
-                    a.Add(bm);
-                    c.Remove(bm);
+                    chain.Add(piece);
+                    pieces.Remove(piece);
                     linked = true;
                     break;
                 }
             }
-            // The recursion ends once every piece has been removed from c, or when a pass links no
-            // piece. Its depth can grow with the number of pieces.
-            if (c.Count == 0 || !linked)
+            // The recursion ends once every piece has been removed from pieces, or when a pass links
+            // no piece. Its depth can grow with the number of pieces.
+            if (pieces.Count == 0 || !linked)
                 return;
-            CollectNearbyBeams(ref a, ref p2, ref c, reverse);
+            CollectNearbyBeams(ref chain, ref pieceEnd, ref pieces, reverse);
         }
 
-        private void DrawLabel(Point a, string b)
+        private void DrawLabel(Point point, string text)
         {
-            GraphicsDrawer GD = new GraphicsDrawer();
+            GraphicsDrawer drawer = new GraphicsDrawer();
             Color red = new Color(1.0, 0, 0);
-            GD.DrawText(a, b, red);
+            drawer.DrawText(point, text, red);
         }
 
-        private void ProcessCutOutBoxes(ref List<Pipes> a, double v1, List<Point> partBorderPoints, List<Point> partBorderPointsUp, List<Point> partBorderPointsDown, List<Point> partBorderPointsBeams)
+        private void ProcessCutOutBoxes(ref List<Pipes> pipes, double v1, List<Point> partBorderPoints, List<Point> partBorderPointsUp, List<Point> partBorderPointsDown, List<Point> partBorderPointsBeams)
         {
-            for (int i = 0; i < a.Count; i++)
+            for (int i = 0; i < pipes.Count; i++)
             {
-                Pipes p = a[i];
+                Pipes pipe = pipes[i];
 
-                for (int j = 0; j < p.cutOutBox.Count; j++)
+                for (int j = 0; j < pipe.cutOutBox.Count; j++)
                 {
-                    Pipes.Intersection inter = p.cutOutBox[j] as Pipes.Intersection;
-                    ProcessIntersection(ref inter, v1, partBorderPoints, partBorderPointsUp, partBorderPointsDown, partBorderPointsBeams);
+                    Pipes.Intersection intersection = pipe.cutOutBox[j] as Pipes.Intersection;
+                    ProcessIntersection(ref intersection, v1, partBorderPoints, partBorderPointsUp, partBorderPointsDown, partBorderPointsBeams);
                 }
             }
         }
 
-        private void ProcessIntersection(ref Pipes.Intersection a, double v1, List<Point> partBorderPoints, List<Point> partBorderPointsUp, List<Point> partBorderPointsDown, List<Point> partBorderPointsBeams)
+        private void ProcessIntersection(ref Pipes.Intersection intersection, double v1, List<Point> partBorderPoints, List<Point> partBorderPointsUp, List<Point> partBorderPointsDown, List<Point> partBorderPointsBeams)
         {
-            Part p = a.slab;
-            Part p1 = p;
-            CoordinateSystem tr = p1.GetCoordinateSystem();
-            for (int i = 0; i < a.collision.Count; i++)
+            Part slab = intersection.slab;
+            CoordinateSystem tr = slab.GetCoordinateSystem();
+            for (int i = 0; i < intersection.collision.Count; i++)
             {
-                Point firstPointUP = a.collision[i] as Point;
-                pipeSlabExit exit = a.slabsExits[i];
+                Point firstPointUP = intersection.collision[i] as Point;
+                pipeSlabExit exit = intersection.slabsExits[i];
                 bool isActive = true;
                 double startValue = pluginData.v1;
                 double endValue = pluginData.v1End;
@@ -604,33 +596,32 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 // Begin and End bracket the drawing, so points inside are taken relative to a work
                 // plane at the crossing, in global X and Y.
                 setPlane.Begin(firstPointUP, new Vector(1000, 0, 0), new Vector(0, 1000, 0));
-                DrawSlabSection(firstPointUP, p1, ref a.cuttedPipe, tr.AxisX, tr.AxisY, v1, a.partBorderPoints, exit);
+                DrawSlabSection(firstPointUP, slab, ref intersection.cuttedPipe, tr.AxisX, tr.AxisY, v1, intersection.partBorderPoints, exit);
                 setPlane.End();
             }
         }
 
-        private void DrawSlabSection(Point p1, Part part1, ref Beam Beam1, Vector firstVector, Vector secondVector, double setV, ArrayList firstList, pipeSlabExit exit)
+        private void DrawSlabSection(Point crossingPoint, Part slab, ref Beam pipe, Vector firstVector, Vector secondVector, double setV, ArrayList firstList, pipeSlabExit exit)
         {
-            part1.Select();
-            Beam1.Select();
-            Solid solid1 = part1.GetSolid();
+            slab.Select();
+            pipe.Select();
+            Solid solid1 = slab.GetSolid();
 
             // The segment runs 3 units each way from the local origin, which is the crossing
             // point, along the pipe's direction.
-            Vector t_v = new Vector(Beam1.EndPoint - Beam1.StartPoint);
+            Vector t_v = new Vector(pipe.EndPoint - pipe.StartPoint);
 
             t_v.Normalize(3);
             Point t_point_1 = new Point(t_v.X, t_v.Y, t_v.Z);
             Point t_point_2 = new Point(-t_v.X, -t_v.Y, -t_v.Z);
             LineSegment ls = new LineSegment(t_point_1, t_point_2);
-            ArrayList l1 = firstList;
-            int numberOFPoints = l1.Count;
+            int numberOFPoints = firstList.Count;
             // Each border edge is extended into a vertical face from the slab's lowest to its
             // highest Z. The modulo closes the outline from the last point back to the first.
             for (int i = 0; i < numberOFPoints; i++)
             {
-                Point linePoints1 = l1[i % numberOFPoints] as Point;
-                Point linePoints2 = l1[(i + 1) % numberOFPoints] as Point;
+                Point linePoints1 = firstList[i % numberOFPoints] as Point;
+                Point linePoints2 = firstList[(i + 1) % numberOFPoints] as Point;
                 Point tPish1 = new Point(linePoints2.X, linePoints2.Y, solid1.MinimumPoint.Z);
                 Point tPish2 = new Point(linePoints2.X, linePoints2.Y, solid1.MinimumPoint.Z);
                 Point tPish3 = new Point(linePoints1.X, linePoints1.Y, solid1.MinimumPoint.Z);
@@ -643,7 +634,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 // Only the first border face the segment meets is cut; the loop stops there.
                 if (t_p_intersection != null)
                 {
-                    CutPipeThroughSlab(ref Beam1, ref part1, linePoints2, linePoints1, p1, t_p_intersection, setV, exit);
+                    CutPipeThroughSlab(ref pipe, ref slab, linePoints2, linePoints1, crossingPoint, t_p_intersection, setV, exit);
                     break;
                 }
             }

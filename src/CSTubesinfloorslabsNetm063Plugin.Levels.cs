@@ -329,8 +329,8 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         private void BuildLevelChanges(double elevation, List<Pipes> pipesList, ref List<double> leftLevels, ref List<double> rightLevels, double offsetStart, double offsetEnd, double minDistance, Point startPoint, Point endPoint, ref ArrayList levelGroups, double tolerance)
         {
             // The results of these two calls are not used.
-            this.ContainsValue(leftLevels, offsetStart);
-            this.ContainsValue(rightLevels, offsetStart);
+            this.AllValuesEqual(leftLevels, offsetStart);
+            this.AllValuesEqual(rightLevels, offsetStart);
             List<double> levels = new List<double>();
             double totalLength = 0.0;
             ArrayList group = new ArrayList();
