@@ -56,7 +56,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         {
           Part component = connections.partsForConnection[index2] as Part;
           // Adding parts one by one only stages them; a single Modify per slab stores the change.
-          assembly.Add((IAssemblable) component);
+          assembly.Add(component);
         }
         assembly.Modify();
       }
@@ -91,28 +91,28 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
       }
     }
 
-    private void BuildConnectionGroups(ref ArrayList LevelChanges, ref ArrayList connectionsWithSameChildren)
+    private void BuildConnectionGroups(ref ArrayList levelGroups, ref ArrayList connectionsWithSameChildren)
     {
-      for (int index1 = 0; index1 < LevelChanges.Count; ++index1)
+      for (int index1 = 0; index1 < levelGroups.Count; ++index1)
       {
-        ArrayList TwistCouplingPairs1 = LevelChanges[index1] as ArrayList;
+        ArrayList group = levelGroups[index1] as ArrayList;
         Connections connections = new Connections();
         // Every group is expected to have at least one entry, since element 0 is read before the
         // count is checked.
-        LevelChange level1 = TwistCouplingPairs1[0] as LevelChange;
-        connections.slab = level1.slab;
+        LevelChange firstChange = group[0] as LevelChange;
+        connections.slab = firstChange.slab;
         // A group with a single level change has no neighbour to join, so its pipe is only listed
         // for attaching to the slab. With two or more, each adjacent pair is processed.
-        if (TwistCouplingPairs1.Count <= 1)
+        if (group.Count <= 1)
         {
-          if (TwistCouplingPairs1.Count == 1)
-            connections.partsForConnection.Add((object) level1.cuttedPipe);
+          if (group.Count == 1)
+            connections.partsForConnection.Add(firstChange.cuttedPipe);
         }
         else
-          this.ProcessPipePair(ref TwistCouplingPairs1, index1, LevelChanges.Count - 1, ref connections);
+          this.ProcessPipePair(ref group, index1, levelGroups.Count - 1, ref connections);
         // The slab is taken from the group's first entry, and all parts gathered for the group are
         // later attached to that slab.
-        connectionsWithSameChildren.Add((object) connections);
+        connectionsWithSameChildren.Add(connections);
       }
     }
 
@@ -120,20 +120,20 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
       ref ArrayList levelChanges,
       int groupIndex,
       int lastGroupIndex,
-      ref Connections connectionsWithSameChildren)
+      ref Connections connections)
     {
-      ArrayList UDAsForCurves = new ArrayList();
-      ArrayList UDAsForSplices = new ArrayList();
+      ArrayList curveRules = new ArrayList();
+      ArrayList spliceRules = new ArrayList();
       // Rule files are read once per group, and only when the dialog selects the rule-list mode.
       if (this.pluginData.curvesPicCB == 1)
       {
         string curvesBrowse = this.pluginData.curvesBrowse;
-        this.ReadConnectionFile(ref UDAsForCurves, curvesBrowse);
+        this.ReadConnectionFile(ref curveRules, curvesBrowse);
       }
       if (this.pluginData.splicesPicCB == 1)
       {
         string splicesBrowse = this.pluginData.splicesBrowse;
-        this.ReadConnectionFile(ref UDAsForSplices, splicesBrowse);
+        this.ReadConnectionFile(ref spliceRules, splicesBrowse);
       }
       for (int index = 0; index < levelChanges.Count - 1; ++index)
       {
@@ -141,14 +141,14 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         Point point2 = new Point();
         Point point3 = new Point();
         Point point4 = new Point();
-        LevelChange machineryLoc1 = levelChanges[index] as LevelChange;
-        LevelChange machineryLoc2 = levelChanges[index + 1] as LevelChange;
-        machineryLoc1.cuttedPipe.Select();
-        machineryLoc2.cuttedPipe.Select();
+        LevelChange firstChange = levelChanges[index] as LevelChange;
+        LevelChange secondChange = levelChanges[index + 1] as LevelChange;
+        firstChange.cuttedPipe.Select();
+        secondChange.cuttedPipe.Select();
         // The outputs are passed in swapped order for the first pipe, so that point1 and point2
         // and point3 and point4 give directions that can be compared across the joint.
-        this.GetEndPoints(machineryLoc1.cuttedPipe, ref point2, ref point1, machineryLoc1.reverse);
-        this.GetEndPoints(machineryLoc2.cuttedPipe, ref point3, ref point4, machineryLoc2.reverse);
+        this.GetEndPoints(firstChange.cuttedPipe, ref point2, ref point1, firstChange.reverse);
+        this.GetEndPoints(secondChange.cuttedPipe, ref point3, ref point4, secondChange.reverse);
         double angle = 0.0;
         this.CalculateBendAngle(point1, point2, point3, point4, ref angle);
         if (Compare.EQ(angle, 180.0))
@@ -160,7 +160,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
           double splicesValue = this.pluginData.splicesValue;
           string splicesNameCpp = this.pluginData.splicesNameCpp;
           int splicesCb = this.pluginData.splicesCB;
-          this.CreateConnectionByType(machineryLoc1, machineryLoc2, UDAsForSplices, settingSplicesUserDefinedFittings, splicesConfigFile, splicesValue, splicesNameCpp, splicesCb, ref connectionsWithSameChildren);
+          this.CreateConnectionByType(firstChange, secondChange, spliceRules, settingSplicesUserDefinedFittings, splicesConfigFile, splicesValue, splicesNameCpp, splicesCb, ref connections);
         }
         else if (Compare.NE(angle, 0.0))
         {
@@ -172,7 +172,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
           int curvesCb = this.pluginData.curvesCB;
           double curvesValue = this.pluginData.curvesValue;
           int curvesPicCb = this.pluginData.curvesPicCB;
-          this.CreateConnectionByMode(machineryLoc1, machineryLoc2, UDAsForCurves, angle, curvesConf, curvesNameCpp, curvesCb, curvesValue, curvesPicCb, ref connectionsWithSameChildren);
+          this.CreateConnectionByMode(firstChange, secondChange, curveRules, angle, curvesConf, curvesNameCpp, curvesCb, curvesValue, curvesPicCb, ref connections);
         }
       }
     }
@@ -199,90 +199,90 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
     }
 
     private void CreateConnectionByType(
-      LevelChange machineryLoc1,
-      LevelChange machineryLoc2,
-      ArrayList UDAsForSplices,
+      LevelChange firstChange,
+      LevelChange secondChange,
+      ArrayList spliceRules,
       int settingSplicesUserDefinedFittings,
       string splicesConfigFile,
       double splicesLength,
       string splicesName,
       int splicesNumber,
-      ref Connections connectionsWithSameChildren)
+      ref Connections connections)
     {
       switch (settingSplicesUserDefinedFittings)
       {
         case 1:
-          this.CreateConnectionsFromLists(machineryLoc1, machineryLoc2, UDAsForSplices, ref connectionsWithSameChildren);
+          this.CreateConnectionsFromLists(firstChange, secondChange, spliceRules, ref connections);
           break;
         case 2:
-          this.CreateComponentFromDefinition(machineryLoc1, machineryLoc2, splicesName, splicesConfigFile, splicesNumber, ref connectionsWithSameChildren);
+          this.CreateComponentFromDefinition(firstChange, secondChange, splicesName, splicesConfigFile, splicesNumber, ref connections);
           break;
         case 3:
-          this.CreateBeamConnection(machineryLoc1, machineryLoc2, splicesLength, ref connectionsWithSameChildren);
+          this.CreateBeamConnection(firstChange, secondChange, splicesLength, ref connections);
           break;
         case 4:
-          this.CreateComponentConnection(machineryLoc1, machineryLoc2, splicesConfigFile, splicesNumber, ref connectionsWithSameChildren);
+          this.CreateComponentConnection(firstChange, secondChange, splicesConfigFile, splicesNumber, ref connections);
           break;
       }
     }
 
     private void CreateConnectionsFromLists(
-      LevelChange machineryLoc1,
-      LevelChange machineryLoc2,
-      ArrayList UDAsForSplices,
-      ref Connections connectionsWithSameChildren)
+      LevelChange firstChange,
+      LevelChange secondChange,
+      ArrayList spliceRules,
+      ref Connections connections)
     {
-      string str1 = machineryLoc1.cuttedPipe.Profile.ProfileString;
-      for (int index = 0; index < UDAsForSplices.Count; ++index)
+      string profile = firstChange.cuttedPipe.Profile.ProfileString;
+      for (int index = 0; index < spliceRules.Count; ++index)
       {
-        List<string> udasForSplice = UDAsForSplices[index] as List<string>;
+        List<string> rule = spliceRules[index] as List<string>;
         // Splice rows are matched on the profile string of the first pipe only; a row needs at
         // least a profile and a type code.
-        if (udasForSplice.Count >= 2 && udasForSplice[0] == str1)
+        if (rule.Count >= 2 && rule[0] == profile)
         {
-          string str2 = "";
-          string Content = "";
-          int num2 = 0;
-          double num3 = 0.0;
-          int num4 = 0;
+          string componentName = "";
+          string configFile = "";
+          int direction = 0;
+          double length = 0.0;
+          int ruleType = 0;
           try
           {
-            num4 = Convert.ToInt32(udasForSplice[1]);
+            ruleType = Convert.ToInt32(rule[1]);
           }
           catch
           {
             continue;
           }
-          int count = udasForSplice.Count;
-          string str3 = "";
-          if (num4 == 3)
+          int count = rule.Count;
+          string directionCode = "";
+          if (ruleType == 3)
           {
             if (count >= 5)
             {
-              str2 = udasForSplice[2];
-              Content = udasForSplice[3];
-              str3 = udasForSplice[4];
+              componentName = rule[2];
+              configFile = rule[3];
+              directionCode = rule[4];
             }
             else if (count == 4)
             {
-              str2 = udasForSplice[2];
-              Content = udasForSplice[3];
-              str3 = DefaultUnit;
+              componentName = rule[2];
+              configFile = rule[3];
+              directionCode = DefaultUnit;
             }
             else if (count == 3)
             {
-              str2 = udasForSplice[2];
-              Content = DefaultValue;
-              str3 = DefaultUnit;
+              componentName = rule[2];
+              configFile = DefaultValue;
+              directionCode = DefaultUnit;
             }
           }
-          if (num4 == 4)
+          if (ruleType == 4)
           {
             if (count >= 3)
             {
               try
               {
-                num3 = Convert.ToDouble(udasForSplice[2]);
+                length = Convert.ToDouble(rule[2]);
               }
               catch
               {
@@ -290,57 +290,57 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
               }
             }
             else if (count == 2)
-              num3 = 0.0;
+              length = 0.0;
           }
-          if (num4 == 5)
+          if (ruleType == 5)
           {
             if (count >= 4)
             {
-              Content = udasForSplice[2];
-              str3 = udasForSplice[3];
+              configFile = rule[2];
+              directionCode = rule[3];
             }
             else if (count == 3)
             {
-              Content = udasForSplice[2];
-              str3 = DefaultUnit;
+              configFile = rule[2];
+              directionCode = DefaultUnit;
             }
             else if (count == 2)
             {
-              Content = DefaultValue;
-              str3 = DefaultUnit;
+              configFile = DefaultValue;
+              directionCode = DefaultUnit;
             }
           }
-          this.ParseCode(str3, ref num2);
-          if (num4 != 2)
-            this.CreateConnectionByType(machineryLoc1, machineryLoc2, UDAsForSplices, num4 - 1, Content, num3, str2, num2, ref connectionsWithSameChildren);
+          this.ParseCode(directionCode, ref direction);
+          if (ruleType != 2)
+            this.CreateConnectionByType(firstChange, secondChange, spliceRules, ruleType - 1, configFile, length, componentName, direction, ref connections);
         }
       }
     }
 
     private void CreateBeamConnection(
-      LevelChange machineryLoc1,
-      LevelChange machineryLoc2,
+      LevelChange firstChange,
+      LevelChange secondChange,
       double distance,
-      ref Connections connectionsWithSameChildren)
+      ref Connections connections)
     {
-      Part cuttedPipe1 = machineryLoc1.cuttedPipe;
-      Part cuttedPipe2 = machineryLoc2.cuttedPipe;
+      Part cuttedPipe1 = firstChange.cuttedPipe;
+      Part cuttedPipe2 = secondChange.cuttedPipe;
       cuttedPipe1.Select();
       cuttedPipe2.Select();
       Point point1 = new Point();
       Point point2 = new Point();
       Point point3 = new Point();
       Point point4 = new Point();
-      this.GetEndPoints(cuttedPipe1, ref point1, ref point2, machineryLoc1.reverse);
-      this.GetEndPoints(cuttedPipe2, ref point3, ref point4, machineryLoc2.reverse);
+      this.GetEndPoints(cuttedPipe1, ref point1, ref point2, firstChange.reverse);
+      this.GetEndPoints(cuttedPipe2, ref point3, ref point4, secondChange.reverse);
       // The pipe with the smaller or equal thickness is the one lengthened to reach its neighbour;
       // the thicker pipe keeps its geometry.
-      if (machineryLoc1.thickness <= machineryLoc2.thickness)
+      if (firstChange.thickness <= secondChange.thickness)
         this.MoveContourPoint(ref cuttedPipe1, ref point1, ref point2, ref point3, distance);
       else
         this.MoveContourPoint(ref cuttedPipe2, ref point4, ref point3, ref point2, distance);
-      connectionsWithSameChildren.partsForConnection.Add((object) cuttedPipe1);
-      connectionsWithSameChildren.partsForConnection.Add((object) cuttedPipe2);
+      connections.partsForConnection.Add(cuttedPipe1);
+      connections.partsForConnection.Add(cuttedPipe2);
     }
 
     private void MoveContourPoint(
@@ -355,7 +355,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
       // Only polybeams have a contour whose matching point can be edited in place. For other
       // parts, the end point returned by GetEndPoints is moved instead, and Modify then writes it
       // back to the part.
-      if (((object) part).ToString() == "Tekla.Structures.Model.PolyBeam")
+      if (part.ToString() == "Tekla.Structures.Model.PolyBeam")
       {
         ArrayList contourPoints = (part as PolyBeam).Contour.ContourPoints;
         for (int index = 0; index < contourPoints.Count; ++index)
@@ -381,15 +381,15 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         point2.Y = point3.Y + vector.Y;
         point2.Z = point3.Z + vector.Z;
       }
-      ((ModelObject) part).Modify();
+      part.Modify();
     }
 
     private void CreateComponentConnection(
-      LevelChange machineryLoc1,
-      LevelChange machineryLoc2,
+      LevelChange firstChange,
+      LevelChange secondChange,
       string configFile,
       int cb,
-      ref Connections connectionsWithSameChildren)
+      ref Connections connections)
     {
       Vector vector = new Vector();
       this.SetDirectionVector(cb, ref vector);
@@ -406,102 +406,102 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
       }
       // The thicker pipe is made the primary object; for equal thickness the second pipe is
       // primary.
-      if (machineryLoc1.thickness <= machineryLoc2.thickness)
+      if (firstChange.thickness <= secondChange.thickness)
       {
-        connection.SetPrimaryObject((ModelObject) machineryLoc2.cuttedPipe);
-        connection.SetSecondaryObject((ModelObject) machineryLoc1.cuttedPipe);
+        connection.SetPrimaryObject(secondChange.cuttedPipe);
+        connection.SetSecondaryObject(firstChange.cuttedPipe);
       }
       else
       {
-        connection.SetPrimaryObject((ModelObject) machineryLoc1.cuttedPipe);
-        connection.SetSecondaryObject((ModelObject) machineryLoc2.cuttedPipe);
+        connection.SetPrimaryObject(firstChange.cuttedPipe);
+        connection.SetSecondaryObject(secondChange.cuttedPipe);
       }
       connection.Insert();
       // The parts list is kept in the order first pipe, fitting parts, second pipe.
-      connectionsWithSameChildren.partsForConnection.Add((object) machineryLoc1.cuttedPipe);
-      this.CollectBeams(connection.GetChildren(), ref connectionsWithSameChildren);
-      connectionsWithSameChildren.partsForConnection.Add((object) machineryLoc2.cuttedPipe);
+      connections.partsForConnection.Add(firstChange.cuttedPipe);
+      this.CollectBeams(connection.GetChildren(), ref connections);
+      connections.partsForConnection.Add(secondChange.cuttedPipe);
       this.MarkBeams(connection.GetChildren());
     }
 
     private void CreateConnectionByMode(
-      LevelChange machineryLoc1,
-      LevelChange machineryLoc2,
-      ArrayList UDAsForCurves,
+      LevelChange firstChange,
+      LevelChange secondChange,
+      ArrayList curveRules,
       double angle,
       string curvesConf,
       string curvesNameCpp,
       int curvesCB,
       double curvesValue,
       int curvesPicCB,
-      ref Connections connectionsWithSameChildren)
+      ref Connections connections)
     {
       switch (curvesPicCB)
       {
         case 1:
-          this.CreateConnectionsFromRules(machineryLoc1, machineryLoc2, UDAsForCurves, angle, ref connectionsWithSameChildren);
+          this.CreateConnectionsFromRules(firstChange, secondChange, curveRules, angle, ref connections);
           break;
         case 2:
-          this.CreateComponentFromDefinition(machineryLoc1, machineryLoc2, curvesNameCpp, curvesConf, curvesCB, ref connectionsWithSameChildren);
+          this.CreateComponentFromDefinition(firstChange, secondChange, curvesNameCpp, curvesConf, curvesCB, ref connections);
           break;
         case 3:
-          this.BuildPlanarConnection(machineryLoc1, machineryLoc2, ref connectionsWithSameChildren);
+          this.BuildPlanarConnection(firstChange, secondChange, ref connections);
           break;
         case 4:
-          this.BuildConnection(machineryLoc1, machineryLoc2, ConnectionType.ConcreteCurve, curvesValue, ref connectionsWithSameChildren);
+          this.BuildConnection(firstChange, secondChange, ConnectionType.ConcreteCurve, curvesValue, ref connections);
           break;
         case 5:
-          this.BuildConnection(machineryLoc1, machineryLoc2, ConnectionType.SteelCurve, curvesValue, ref connectionsWithSameChildren);
+          this.BuildConnection(firstChange, secondChange, ConnectionType.SteelCurve, curvesValue, ref connections);
           break;
         case 6:
-          this.CreateSimpleConnection(machineryLoc1, machineryLoc2, curvesConf, curvesCB, ref connectionsWithSameChildren);
+          this.CreateSimpleConnection(firstChange, secondChange, curvesConf, curvesCB, ref connections);
           break;
       }
     }
 
     private void CreateConnectionsFromRules(
-      LevelChange machineryLoc1,
-      LevelChange machineryLoc2,
-      ArrayList UDAsForCurves,
+      LevelChange firstChange,
+      LevelChange secondChange,
+      ArrayList curveRules,
       double angle,
-      ref Connections connectionsWithSameChildren)
+      ref Connections connections)
     {
-      string str1 = machineryLoc1.cuttedPipe.Profile.ProfileString;
-      for (int index1 = 0; index1 < UDAsForCurves.Count; ++index1)
+      string profile = firstChange.cuttedPipe.Profile.ProfileString;
+      for (int index = 0; index < curveRules.Count; ++index)
       {
-        List<string> udAsForCurf = UDAsForCurves[index1] as List<string>;
+        List<string> rule = curveRules[index] as List<string>;
         // A curve rule needs at least profile, minimum angle, maximum angle, slope code and mode
         // code; shorter rows, rows for other profiles, and rows with unparsable numbers are
         // skipped.
-        if (udAsForCurf.Count < 5 || udAsForCurf[0] != str1)
+        if (rule.Count < 5 || rule[0] != profile)
           continue;
-        string Content1 = "";
-        string Content2 = "";
-        int num1 = 0;
-        double num2 = 0.0;
-        double num3 = 0.0;
-        double num4 = 0.0;
-        int num5 = 0;
-        int num6 = 0;
+        string componentName = "";
+        string configFile = "";
+        int direction = 0;
+        double curveValue = 0.0;
+        double minAngle = 0.0;
+        double maxAngle = 0.0;
+        int slopeCode = 0;
+        int ruleType = 0;
         try
         {
-          num3 = Convert.ToDouble(udAsForCurf[1]);
-          num4 = Convert.ToDouble(udAsForCurf[2]);
-          num5 = Convert.ToInt32(udAsForCurf[3]);
-          num6 = Convert.ToInt32(udAsForCurf[4]);
+          minAngle = Convert.ToDouble(rule[1]);
+          maxAngle = Convert.ToDouble(rule[2]);
+          slopeCode = Convert.ToInt32(rule[3]);
+          ruleType = Convert.ToInt32(rule[4]);
         }
         catch
         {
           continue;
         }
-        int count = udAsForCurf.Count;
-        if (num6 == 5 || num6 == 6)
+        int count = rule.Count;
+        if (ruleType == 5 || ruleType == 6)
         {
           if (count == 6)
           {
             try
             {
-              num2 = Convert.ToDouble(udAsForCurf[5]);
+              curveValue = Convert.ToDouble(rule[5]);
             }
             catch
             {
@@ -509,64 +509,64 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
             }
           }
           else
-            num2 = Constants.DEF;
+            curveValue = Constants.DEF;
         }
-        string str2 = "";
-        if (num6 == 7)
+        string directionCode = "";
+        if (ruleType == 7)
         {
           if (count == 7)
           {
-            Content2 = udAsForCurf[5];
-            str2 = udAsForCurf[6];
+            configFile = rule[5];
+            directionCode = rule[6];
           }
           else if (count == 6)
           {
-            Content2 = udAsForCurf[5];
-            str2 = DefaultUnit;
+            configFile = rule[5];
+            directionCode = DefaultUnit;
           }
           else
           {
-            Content2 = DefaultValue;
-            str2 = DefaultUnit;
+            configFile = DefaultValue;
+            directionCode = DefaultUnit;
           }
         }
-        if (num6 == 3)
+        if (ruleType == 3)
         {
           if (count == 8)
           {
-            Content1 = udAsForCurf[5];
-            Content2 = udAsForCurf[6];
-            str2 = udAsForCurf[7];
+            componentName = rule[5];
+            configFile = rule[6];
+            directionCode = rule[7];
           }
           else if (count == 7)
           {
-            Content1 = udAsForCurf[5];
-            Content2 = udAsForCurf[6];
-            str2 = DefaultUnit;
+            componentName = rule[5];
+            configFile = rule[6];
+            directionCode = DefaultUnit;
           }
           else if (count == 6)
           {
-            Content1 = udAsForCurf[5];
-            Content2 = DefaultValue;
-            str2 = DefaultUnit;
+            componentName = rule[5];
+            configFile = DefaultValue;
+            directionCode = DefaultUnit;
           }
           else
           {
-            Content1 = "";
-            Content2 = DefaultValue;
-            str2 = DefaultUnit;
+            componentName = "";
+            configFile = DefaultValue;
+            directionCode = DefaultUnit;
           }
         }
-        this.ParseCode(str2, ref num1);
+        this.ParseCode(directionCode, ref direction);
         // A rule matches when the bend angle lies inside its closed range [min, max] and its slope
         // code, minus one, equals the slope choice in the dialog. For example, a row "P 80 100 1
         // 4" matches angles 80 to 100 with slope choice 0.
-        if (num3 <= angle && angle <= num4 && this.pluginData.j_slopesCB2 == num5 - 1 && num6 != 2)
+        if (minAngle <= angle && angle <= maxAngle && this.pluginData.j_slopesCB2 == slopeCode - 1 && ruleType != 2)
         {
           // The rule's mode code is shifted down by one in the same way as for splices; code 2 is
           // excluded so the rule lookup never calls itself again. Only the first matching rule is
           // applied.
-          this.CreateConnectionByMode(machineryLoc1, machineryLoc2, UDAsForCurves, angle, Content2, Content1, num1, num2, num6 - 1, ref connectionsWithSameChildren);
+          this.CreateConnectionByMode(firstChange, secondChange, curveRules, angle, configFile, componentName, direction, curveValue, ruleType - 1, ref connections);
           return;
         }
       }
@@ -607,7 +607,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         string[] items = line.Split(new char[] { ' ', '\t' });
         List<string> row = new List<string>();
         CSTubesinfloorslabsNetm063Plugin.SplitAndAdd(items, ref row);
-        rows.Add((object) row);
+        rows.Add(row);
       }
       reader.Close();
     }
@@ -681,16 +681,16 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
     }
 
     private void CreateComponentFromDefinition(
-      LevelChange machineryLoc1,
-      LevelChange machineryLoc2,
+      LevelChange firstChange,
+      LevelChange secondChange,
       string nameCpp,
       string configFile,
       int cb,
-      ref Connections connectionsWithSameChildren)
+      ref Connections connections)
     {
       // The current work plane is saved and the global plane is set, so that the up vector from
       // SetDirectionVector is read in global axes; the saved plane is restored at the end.
-      TransformationPlane planeHandler = this.model.GetWorkPlaneHandler().GetCurrentTransformationPlane();
+      TransformationPlane savedPlane = this.model.GetWorkPlaneHandler().GetCurrentTransformationPlane();
       this.model.GetWorkPlaneHandler().SetCurrentTransformationPlane(new TransformationPlane());
       Vector vector = new Vector();
       this.SetDirectionVector(cb, ref vector);
@@ -705,27 +705,27 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         connection.UpVector = vector;
         connection.AutoDirectionType = AutoDirectionTypeEnum.AUTODIR_NA;
       }
-      connection.SetPrimaryObject((ModelObject) machineryLoc1.cuttedPipe);
-      connection.SetSecondaryObject((ModelObject) machineryLoc2.cuttedPipe);
+      connection.SetPrimaryObject(firstChange.cuttedPipe);
+      connection.SetSecondaryObject(secondChange.cuttedPipe);
       connection.Insert();
-      connectionsWithSameChildren.partsForConnection.Add((object) machineryLoc1.cuttedPipe);
+      connections.partsForConnection.Add(firstChange.cuttedPipe);
       // Children are read only when the call returns a list. CreateComponentConnection and
       // CreateSimpleConnection use them without this check.
       if (connection.GetChildren() != null)
       {
         this.MarkBeams(connection.GetChildren());
-        this.CollectBeams(connection.GetChildren(), ref connectionsWithSameChildren);
+        this.CollectBeams(connection.GetChildren(), ref connections);
       }
-      connectionsWithSameChildren.partsForConnection.Add((object) machineryLoc2.cuttedPipe);
-      this.model.GetWorkPlaneHandler().SetCurrentTransformationPlane(planeHandler);
+      connections.partsForConnection.Add(secondChange.cuttedPipe);
+      this.model.GetWorkPlaneHandler().SetCurrentTransformationPlane(savedPlane);
     }
 
     private void CreateSimpleConnection(
-      LevelChange machineryLoc1,
-      LevelChange machineryLoc2,
+      LevelChange firstChange,
+      LevelChange secondChange,
       string splicesConfigFile,
       int splicesCB,
-      ref Connections connectionsWithSameChildren)
+      ref Connections connections)
     {
       Vector vector = new Vector();
       this.SetDirectionVector(splicesCB, ref vector);
@@ -741,20 +741,20 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         connection.UpVector = vector;
         connection.AutoDirectionType = AutoDirectionTypeEnum.AUTODIR_NA;
       }
-      connection.SetPrimaryObject((ModelObject) machineryLoc1.cuttedPipe);
-      connection.SetSecondaryObject((ModelObject) machineryLoc2.cuttedPipe);
+      connection.SetPrimaryObject(firstChange.cuttedPipe);
+      connection.SetSecondaryObject(secondChange.cuttedPipe);
       // If insertion fails with this primary/secondary order, the roles are swapped and insertion
       // is tried once more. The result of the second try is not checked.
       if (!connection.Insert())
       {
-        connection.SetPrimaryObject((ModelObject) machineryLoc2.cuttedPipe);
-        connection.SetSecondaryObject((ModelObject) machineryLoc1.cuttedPipe);
+        connection.SetPrimaryObject(secondChange.cuttedPipe);
+        connection.SetSecondaryObject(firstChange.cuttedPipe);
         connection.Insert();
       }
       this.MarkBeams(connection.GetChildren());
-      connectionsWithSameChildren.partsForConnection.Add((object) machineryLoc1.cuttedPipe);
-      this.CollectBeams(connection.GetChildren(), ref connectionsWithSameChildren);
-      connectionsWithSameChildren.partsForConnection.Add((object) machineryLoc2.cuttedPipe);
+      connections.partsForConnection.Add(firstChange.cuttedPipe);
+      this.CollectBeams(connection.GetChildren(), ref connections);
+      connections.partsForConnection.Add(secondChange.cuttedPipe);
     }
   }
 }
