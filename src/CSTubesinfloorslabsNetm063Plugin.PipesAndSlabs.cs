@@ -15,10 +15,8 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 {
 	public partial class CSTubesinfloorslabsNetm063Plugin : PluginBase
 	{
-//S METHODS and FUNCTIONS ---------------------------------------------------------------------------------     
-//S METHODS and FUNCTIONS ---------------------------------------------------------------------------------
         
-        private void CutPipeWithChamfer(ref List<Pipes> pipesChosen, Point p1, double chamferDepth, Pipes atualPipe, ConnectionType clasChamfer, double minChamfer, ConnectionType clasRetang, ConnectionType clasDir, double zLevel_1, ref ArrayList pChosen)
+        private void CutPipeWithChamfer(ref List<Pipes> pipesChosen, Point p1, double chamferDepth, Pipes atualPipe, ConnectionType clasChamfer, double minChamfer, ConnectionType clasRetang, ConnectionType clasDir, double zLevel_1, ref ArrayList levelGroups)
         {
             cs_net_lib.Input.Def(ref pluginData.resultClass, ThirdStaticText);
 			string sClass = pluginData.resultClass;
@@ -183,19 +181,19 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 			if (sClass != "") { polyLevel.Class = sClass; }
 			polyLevel.Position.Plane = Position.PlaneEnum.MIDDLE;
 			polyLevel.Position.Depth = Position.DepthEnum.MIDDLE;
-			int indiceUser = 1;
+			int skipCutMark = 1;
 			// The LevelChange entry and cuttedPipes must both point at the new poly beam. At the
 			// start, this is the first entry of the first group. At the end, it is the last entry
 			// of the last group.
 			if (clasDir == ConnectionType.Start)
 			{ 
-			    ((pChosen[0] as ArrayList)[0] as LevelChange).cuttedPipe = polyLevel;
+			    ((levelGroups[0] as ArrayList)[0] as LevelChange).cuttedPipe = polyLevel;
 				atualPipe.cuttedPipes.RemoveAt(0);
 			    atualPipe.cuttedPipes.Insert(0,polyLevel);
 			}
 			if (clasDir == ConnectionType.End)
 			{
-                ArrayList aux = pChosen[pChosen.Count - 1] as ArrayList;
+                ArrayList aux = levelGroups[levelGroups.Count - 1] as ArrayList;
                 (aux[aux.Count - 1] as LevelChange).cuttedPipe = polyLevel;
                 atualPipe.cuttedPipes.RemoveAt(atualPipe.cuttedPipes.Count - 1);
                 atualPipe.cuttedPipes.Add(polyLevel);                
@@ -203,7 +201,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 			polyLevel.Insert();
             // The user property is written after Insert, because the part needs to exist in the
             // model first.
-            polyLevel.SetUserProperty(StringResourceLoader.GetString(5308), indiceUser);
+            polyLevel.SetUserProperty(StringResourceLoader.GetString(5308), skipCutMark);
 			if (clasDir == ConnectionType.Start)
 			{			
 				double topLevel = pluginData.sCBdownTop;
@@ -260,7 +258,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 Part maxSlab = maxPipe.slabs[0] as Part;
                 Solid maxSolid = maxSlab.GetSolid();
                 ArrayList distances = new ArrayList();
-				int mCP = 0;
+				int slabHit = 0;
                 for (int i = 0; i < maxPipe.slabs.Count; i++)
                 {
                     maxSlab = maxPipe.slabs[i] as Part;
@@ -276,16 +274,16 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     if (distances.Count != 0)
 					{
                         cutPoint = distances[0] as Point;
-                        mCP = 1;
+                        slabHit = 1;
 						break;
                     }
 
                 }
 
-                Beam mBeam = new Beam();
+                Beam cutBeam = new Beam();
 
-				// When no slab is hit, mCP stays 0 and no cut is made.
-				if (mCP == 1)
+				// When no slab is hit, slabHit stays 0 and no cut is made.
+				if (slabHit == 1)
 				{
 					// Negating midLevel for Bottom flips the cut direction. With the hit at Z=0
 					// and midLevel=40, a Top cut runs from Z=1 to Z=-40, and a Bottom cut runs
@@ -294,12 +292,12 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 					
 					// The 1-unit overshoot past the hit point makes the cutting body start just
 					// outside the face: above the top face, below the bottom face.
-					mBeam.StartPoint = new Point(cutPoint.X, cutPoint.Y, cutPoint.Z + (clasChamfer == ConnectionType.Bottom ? -1 : 1));
-					mBeam.EndPoint = new Point(cutPoint.X, cutPoint.Y, cutPoint.Z - midLevel);
-					mBeam.Profile.ProfileString = profileString;
-	                mBeam.Position.Plane = Position.PlaneEnum.MIDDLE; mBeam.Position.Depth = Position.DepthEnum.MIDDLE;
+					cutBeam.StartPoint = new Point(cutPoint.X, cutPoint.Y, cutPoint.Z + (clasChamfer == ConnectionType.Bottom ? -1 : 1));
+					cutBeam.EndPoint = new Point(cutPoint.X, cutPoint.Y, cutPoint.Z - midLevel);
+					cutBeam.Profile.ProfileString = profileString;
+	                cutBeam.Position.Plane = Position.PlaneEnum.MIDDLE; cutBeam.Position.Depth = Position.DepthEnum.MIDDLE;
 
-					cs_net_lib.Model.PartCut(maxSlab, mBeam);
+					cs_net_lib.Model.PartCut(maxSlab, cutBeam);
 				}
             }
             /// <summary>
@@ -470,16 +468,13 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 			/// <summary>
 			/// Each pipe's stored thickness is replaced by the depth of its beam solid.
 			/// </summary>
-			private void UpdatePipeThickness(ref List<Pipes> p)
+			private void UpdatePipeThickness(ref List<Pipes> pipes)
 			{
-				for (int  i = 0 ; i < p.Count; i++)
+				for (int  i = 0 ; i < pipes.Count; i++)
 				{
-					Pipes auxP = p[i];
-					Beam auxB = auxP.pipe;
+					Pipes pipe = pipes[i];
 					
-					double maxP = GetSolidDepth(auxB);
-					
-					auxP.thickness = maxP;
+					pipe.thickness = GetSolidDepth(pipe.pipe);
 				}
 			}
 
@@ -487,7 +482,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 			/// Starts a run at the beam found at startPoint and records it. Then it keeps appending
 			/// connected beams with AddPipes.
 			/// </summary>
-			private void CollectPipes(Point startPoint, ArrayList allPipes, ref List<Pipes> pipesChosen, ref double maxThick)
+			private void CollectPipes(Point startPoint, ArrayList allPipes, ref List<Pipes> pipesChosen, ref double totalLength)
 			{
 				Point refPoint1 = new Point(startPoint);
 				Beam matchPipe = new Beam();
@@ -509,24 +504,24 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 				// The beam is marked reversed when the run's start point is not its origin.
 				if (startPoint == r1)
 				{
-					Pipes auxP = new Pipes(matchPipe, false);
-					// The distance between r1 and r2 is added to maxThick for every beam taken
+					Pipes pipe = new Pipes(matchPipe, false);
+					// The distance between r1 and r2 is added to totalLength for every beam taken
 					// into the run.
 					double distanceAux = Distance.PointToPoint(r1, r2);
-					maxThick += distanceAux;
-					pipesChosen.Add(auxP);
+					totalLength += distanceAux;
+					pipesChosen.Add(pipe);
 				}else {
-					Pipes auxP = new Pipes(matchPipe, true);
+					Pipes pipe = new Pipes(matchPipe, true);
 					double distanceAux = Distance.PointToPoint(r1, r2);
-					maxThick += distanceAux;
-					pipesChosen.Add(auxP);}
+					totalLength += distanceAux;
+					pipesChosen.Add(pipe);}
 				double matchPipeSize = GetSolidDepth(matchPipe);
 				
 				// Each pass can advance the chain by at most one link, so allPipes.Count passes
 				// are enough to walk a chain as long as the list.
 				for (int j = 0; j < allPipes.Count; j++)
 				{
-					AddConnectedBeams(ref refPoint1, ref matchPipeSize, allPipes, ref id, ref pipesChosen, ConnectionType.AddPipes, ref maxThick);
+					AddConnectedBeams(ref refPoint1, ref matchPipeSize, allPipes, ref id, ref pipesChosen, ConnectionType.AddPipes, ref totalLength);
 				}
 			}
 			
@@ -536,11 +531,9 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 			/// </summary>
 			private void ProcessBeamGroup(ref Point refPoint1, Beam matchPipe, Point refPoint3, ArrayList allPipes, ref List<Pipes> pipesChosen)
 			{
-				double maxThick = GetSolidDepth(matchPipe);
-				double matchPipeSize = maxThick;
+				double matchPipeSize = GetSolidDepth(matchPipe);
 				double totalLength = 0;
-				Point refPoint2 = refPoint3;
-				refPoint1 = refPoint2;
+				refPoint1 = refPoint3;
 				int id = matchPipe.Identifier.ID;
 				
 				for (int i = 0; i < allPipes.Count; i++)
@@ -554,7 +547,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 			/// twice the current match size of refPoint1. The walk then continues from that beam's
 			/// other end.
 			/// </summary>
-			private void AddConnectedBeams(ref Point refPoint1, ref double matchPipeSize, ArrayList allPipes, ref int id, ref List<Pipes> pipesChosen, ConnectionType pchosen, ref double maxThick)
+			private void AddConnectedBeams(ref Point refPoint1, ref double matchPipeSize, ArrayList allPipes, ref int id, ref List<Pipes> pipesChosen, ConnectionType mode, ref double totalLength)
 			{
 				for (int i = 0; i < allPipes.Count; i++)
 				{
@@ -586,32 +579,30 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 							refPoint1 = new Point(r2);
 							id = sisterPipe.Identifier.ID;
 							matchPipeSize = GetSolidDepth(sisterPipe);
-							if (pchosen == ConnectionType.AddPipes)
+							if (mode == ConnectionType.AddPipes)
 							{
-								Pipes auxP = new Pipes(sisterPipe, false);
+								Pipes pipe = new Pipes(sisterPipe, false);
 								double distanceAux = Distance.PointToPoint(r1, r2);
-								maxThick += distanceAux;
-								pipesChosen.Add(auxP);
+								totalLength += distanceAux;
+								pipesChosen.Add(pipe);
 							}
 						}else if (Distance.PointToPoint(r2, refPoint1) < (matchPipeSize*2))
 						{
 							refPoint1 = new Point(r1);
 							id = sisterPipe.Identifier.ID;
 							matchPipeSize = GetSolidDepth(sisterPipe);
-							if (pchosen == ConnectionType.AddPipes)
+							if (mode == ConnectionType.AddPipes)
 							{
 								// The beam is matched at its second end point, so it runs against
 								// the chain and is stored as reversed.
-								Pipes auxP = new Pipes(sisterPipe, true);
+								Pipes pipe = new Pipes(sisterPipe, true);
 								double distanceAux = Distance.PointToPoint(r1, r2);
-								maxThick += distanceAux;
-								pipesChosen.Add(auxP);
+								totalLength += distanceAux;
+								pipesChosen.Add(pipe);
 							}
 						}
 				}
 			}
-//E METHODS and FUNCTIONS ---------------------------------------------------------------------------------     
-//E METHODS and FUNCTIONS ---------------------------------------------------------------------------------        
 
 	}
 }
