@@ -10,37 +10,37 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 {
     public partial class CSTubesinfloorslabsNetm063Plugin : PluginBase
     {
-        void CutPipesAcrossSlabs(ref List<Pipes> pipes, ref double r)
+        void CutPipesAcrossSlabs(ref List<Pipes> pipes, ref double cutLevel)
         {
             cs_net_lib.Input.Def(ref pluginData.resultClass, ThirdStaticText);
-            string cp = pluginData.resultClass;
-            int p = pluginData.positionPlaneCB;
+            string resultClass = pluginData.resultClass;
+            int positionPlane = pluginData.positionPlaneCB;
 
             cs_net_lib.Input.Def(ref pluginData.positionNumber, 0);
-            double zpositionNumber = pluginData.positionNumber;
+            double positionNumber = pluginData.positionNumber;
 
             for (int i = 0; i < pipes.Count; i++)
             {
-                Pipes pTemp = pipes[i] as Pipes;
+                Pipes pipe = pipes[i];
 
                 #region set work plane for pipes as cut
                 T3D.CoordinateSystem tempCS;
                 T3D.Point pointM1 = new T3D.Point();
                 T3D.Point pointM2 = new T3D.Point();
-                Beam trTemp = pTemp.pipe as Beam;
+                Beam pipeBeam = pipe.pipe;
 
                 // Each pipe is reselected after every work plane change so that its coordinate
                 // system and points are read in the plane that is current at that moment.
-                trTemp.Select();
-                tempCS = trTemp.GetCoordinateSystem();
+                pipeBeam.Select();
+                tempCS = pipeBeam.GetCoordinateSystem();
 
                 // This plane lies on the pipe's own axes. The pipe is reselected inside it so that
                 // pointM1 and pointM2 come out in pipe-local coordinates, then are registered with
                 // AddPoints so they follow the plane change on End().
                 setPlane.Begin(tempCS.Origin, tempCS.AxisX, tempCS.AxisY);
 
-                trTemp.Select();
-                tempCS = trTemp.GetCoordinateSystem();
+                pipeBeam.Select();
+                tempCS = pipeBeam.GetCoordinateSystem();
 
                 pointM1 = tempCS.Origin;
                 // This point is offset from the origin only in X, by the X component of the pipe
@@ -52,7 +52,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
                 setPlane.End();
 
-                trTemp.Select();
+                pipeBeam.Select();
                 T3D.Vector temp1 = new T3D.Vector(pointM2 - pointM1);
                 // Dropping Z makes the next work plane horizontal, with X along the pipe's plan
                 // direction. In that plane Z is a height, which is what cz is compared against.
@@ -61,7 +61,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
                 setPlane.Begin(pointM1, temp1, new T3D.Vector(-temp1.Y, temp1.X, temp1.Z));
 
-                trTemp.Select();
+                pipeBeam.Select();
 
                 #endregion
 
@@ -70,197 +70,197 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 // so every slab on this pipe is cut at that one height.
                 double cz = 0;
 
-                Beam cov = new Beam(new Point(pointM1), new Point(pointM2));
+                Beam templateBeam = new Beam(new Point(pointM1), new Point(pointM2));
 
-                Part p1 = pTemp.slabs[0] as Part;
-                p1.Select();
-                Solid s = p1.GetSolid();
+                Part firstSlab = pipe.slabs[0] as Part;
+                firstSlab.Select();
+                Solid firstSolid = firstSlab.GetSolid();
 
                 // 0 is the middle plus the offset, 1 is the top minus the offset, and 2 is the
                 // bottom plus the offset. The 0.26 keeps the axis just inside the face. For a slab
                 // from Z 0 to 200 with offset 50, the results are 150, 149.74 and 50.26. Any other
                 // value leaves cz at 0.
-                switch (p)
+                switch (positionPlane)
                 {
                     case 0:
-                        cz = (s.MaximumPoint.Z + s.MinimumPoint.Z) / 2 + zpositionNumber;
+                        cz = (firstSolid.MaximumPoint.Z + firstSolid.MinimumPoint.Z) / 2 + positionNumber;
                         break;
                     case 1:
-                        cz = s.MaximumPoint.Z - zpositionNumber - 0.26;
+                        cz = firstSolid.MaximumPoint.Z - positionNumber - 0.26;
                         break;
                     case 2:
-                        cz = s.MinimumPoint.Z + zpositionNumber + 0.26;
+                        cz = firstSolid.MinimumPoint.Z + positionNumber + 0.26;
                         break;
                 }
 
                 #endregion
 
-                // cov is a template that is never inserted. Its attributes are copied to every
-                // piece created below.
-                cs_net_lib.Model.CopyPartData(cov, trTemp);
+                // templateBeam is a template that is never inserted. Its attributes are copied to
+                // every piece created below.
+                cs_net_lib.Model.CopyPartData(templateBeam, pipeBeam);
                 
-                for (int j = 0; j < pTemp.slabs.Count; j++)
+                for (int j = 0; j < pipe.slabs.Count; j++)
                 {
-                    Solid s5 = (pTemp.slabs[j] as Part).GetSolid();
-                    ArrayList aP = new ArrayList();
-                    ArrayList aM = new ArrayList();
+                    Solid slabSolid = (pipe.slabs[j] as Part).GetSolid();
+                    ArrayList segmentHits = new ArrayList();
+                    ArrayList lineHits = new ArrayList();
 
                     // The box diagonal is at least as long as any straight path through the slab.
                     // Extending by it makes sure the extended segment reaches past both slab
                     // faces.
-                    double l = T3D.Distance.PointToPoint(s5.MinimumPoint, s5.MaximumPoint);
+                    double diagonal = T3D.Distance.PointToPoint(slabSolid.MinimumPoint, slabSolid.MaximumPoint);
                     
-                    cov.StartPoint.Z = cz;
-                    cov.EndPoint.Z = cz;
+                    templateBeam.StartPoint.Z = cz;
+                    templateBeam.EndPoint.Z = cz;
 
-                    Point poStart = new Point(cov.StartPoint);
-                    Point poEnd = new Point(cov.EndPoint);
+                    Point poStart = new Point(templateBeam.StartPoint);
+                    Point poEnd = new Point(templateBeam.EndPoint);
                     
-                    ExtendSegment(ref poStart, ref poEnd, l);
+                    ExtendSegment(ref poStart, ref poEnd, diagonal);
 
                     // Only the height from the last loop run is left for the caller.
-                    r = cz;
+                    cutLevel = cz;
 
-                    // aP holds the hits of the real pipe segment and aM the hits of the extended
-                    // line. After merging, aP keeps only those segment hits that match an end of
-                    // the extended line, which are the outer faces of the slab.
-                    aP = s5.Intersect(cov.StartPoint, cov.EndPoint);    //aP
+                    // segmentHits holds the hits of the real pipe segment and lineHits the hits of the
+                    // extended line. After merging, segmentHits keeps only those segment hits that
+                    // match an end of the extended line, which are the outer faces of the slab.
+                    segmentHits = slabSolid.Intersect(templateBeam.StartPoint, templateBeam.EndPoint);
 
-                    aM = s5.Intersect(poStart, poEnd);    //aM
+                    lineHits = slabSolid.Intersect(poStart, poEnd);
 
                     // Merging indexes both lists, so it runs only when each has at least one hit.
-                    // Otherwise aP keeps its raw hits.
-                    if (aP.Count != 0 && aM.Count != 0)
+                    // Otherwise segmentHits keeps its raw hits.
+                    if (segmentHits.Count != 0 && lineHits.Count != 0)
                     {
-                        RemoveDuplicatePoints(ref aP);
-                        RemoveDuplicatePoints(ref aM);
-                        IComparer com = new PointXDescendingComparer();
-                        aP.Sort(com);
-                        aM.Sort(com);
+                        RemoveDuplicatePoints(ref segmentHits);
+                        RemoveDuplicatePoints(ref lineHits);
+                        IComparer comparer = new PointXDescendingComparer();
+                        segmentHits.Sort(comparer);
+                        lineHits.Sort(comparer);
 
-                        aP.Reverse();
-                        aM.Reverse();
+                        segmentHits.Reverse();
+                        lineHits.Reverse();
 
-                        MergeEndpointPoints(ref aP, aM);
+                        MergeEndpointPoints(ref segmentHits, lineHits);
                     }
 
                     // Two hits mean the pipe passes through the slab, so the piece between the two
                     // faces is created.
-                    if (aP.Count == 2)
+                    if (segmentHits.Count == 2)
                     {
-                        Beam t = new Beam(aP[0] as Point, aP[1] as Point);
+                        Beam piece = new Beam(segmentHits[0] as Point, segmentHits[1] as Point);
                         // Pieces of 0.26 or shorter are skipped, so no near-zero parts are
                         // inserted.
-                        if (T3D.Distance.PointToPoint(t.StartPoint, t.EndPoint) > 0.26)
+                        if (T3D.Distance.PointToPoint(piece.StartPoint, piece.EndPoint) > 0.26)
                         {
-                            cs_net_lib.Model.CopyPartData(t, cov);
+                            cs_net_lib.Model.CopyPartData(piece, templateBeam);
 
-                            if (cp != "")
-                                t.Class = cp;
+                            if (resultClass != "")
+                                piece.Class = resultClass;
 
                             int TUBE_STATE_VALUE = 1;
 
                             // The piece is added to cuttedPipes before Insert. The start and end
                             // cuts later take the first and last entries of that list.
-                            if (pTemp.cuttedPipes.Contains(t) == false)
-                                pTemp.cuttedPipes.Add(t);
+                            if (pipe.cuttedPipes.Contains(piece) == false)
+                                pipe.cuttedPipes.Add(piece);
 
-                            t.Position.Plane = Position.PlaneEnum.MIDDLE;
-                            t.Position.Depth = Position.DepthEnum.MIDDLE;
-                            t.Insert();
+                            piece.Position.Plane = Position.PlaneEnum.MIDDLE;
+                            piece.Position.Depth = Position.DepthEnum.MIDDLE;
+                            piece.Insert();
 
-                            t.SetUserProperty(StringResourceLoader.GetString(5308), TUBE_STATE_VALUE);                            
+                            piece.SetUserProperty(StringResourceLoader.GetString(5308), TUBE_STATE_VALUE);                            
                         }
                     }
-                    else if (aP.Count == 1)
+                    else if (segmentHits.Count == 1)
                     {
-                        ArrayList aS = new ArrayList();
-                        ArrayList aE = new ArrayList();
+                        ArrayList startHits = new ArrayList();
+                        ArrayList endHits = new ArrayList();
 
-                        aS = s5.Intersect(new Point(cov.StartPoint.X, cov.StartPoint.Y, cov.StartPoint.Z - 2000),
-                                              new Point(cov.StartPoint.X, cov.StartPoint.Y, cov.StartPoint.Z + 2000));
+                        startHits = slabSolid.Intersect(new Point(templateBeam.StartPoint.X, templateBeam.StartPoint.Y, templateBeam.StartPoint.Z - 2000),
+                                              new Point(templateBeam.StartPoint.X, templateBeam.StartPoint.Y, templateBeam.StartPoint.Z + 2000));
 
-                        aE = s5.Intersect(new Point(cov.EndPoint.X, cov.EndPoint.Y, cov.EndPoint.Z - 2000),
-                                              new Point(cov.EndPoint.X, cov.EndPoint.Y, cov.EndPoint.Z + 2000));
+                        endHits = slabSolid.Intersect(new Point(templateBeam.EndPoint.X, templateBeam.EndPoint.Y, templateBeam.EndPoint.Z - 2000),
+                                              new Point(templateBeam.EndPoint.X, templateBeam.EndPoint.Y, templateBeam.EndPoint.Z + 2000));
 
-                        if (aS.Count >= 2)
+                        if (startHits.Count >= 2)
                         {
-                            Beam t = new Beam(cov.StartPoint, aP[0] as Point);
-                            if (T3D.Distance.PointToPoint(t.StartPoint, t.EndPoint) > 0.26)
+                            Beam piece = new Beam(templateBeam.StartPoint, segmentHits[0] as Point);
+                            if (T3D.Distance.PointToPoint(piece.StartPoint, piece.EndPoint) > 0.26)
                             {
-                                cs_net_lib.Model.CopyPartData(t, cov);
+                                cs_net_lib.Model.CopyPartData(piece, templateBeam);
 
-                                if (cp != "")
-                                    t.Class = cp;
+                                if (resultClass != "")
+                                    piece.Class = resultClass;
 
                                 int TUBE_STATE_VALUE = 1;
 
-                                if (pTemp.cuttedPipes.Contains(t) == false)
-                                    pTemp.cuttedPipes.Add(t);
+                                if (pipe.cuttedPipes.Contains(piece) == false)
+                                    pipe.cuttedPipes.Add(piece);
 
-                                t.Position.Plane = Position.PlaneEnum.MIDDLE;
-                                t.Position.Depth = Position.DepthEnum.MIDDLE;
-                                t.Insert();
+                                piece.Position.Plane = Position.PlaneEnum.MIDDLE;
+                                piece.Position.Depth = Position.DepthEnum.MIDDLE;
+                                piece.Insert();
 
-                                t.SetUserProperty(StringResourceLoader.GetString(5308), TUBE_STATE_VALUE);
+                                piece.SetUserProperty(StringResourceLoader.GetString(5308), TUBE_STATE_VALUE);
                             }
                         }
 
-                        if (aE.Count >= 2)
+                        if (endHits.Count >= 2)
                         {
-                            Beam t = new Beam(aP[0] as Point, cov.EndPoint);
-                            if (T3D.Distance.PointToPoint(t.StartPoint, t.EndPoint) > 0.26)
+                            Beam piece = new Beam(segmentHits[0] as Point, templateBeam.EndPoint);
+                            if (T3D.Distance.PointToPoint(piece.StartPoint, piece.EndPoint) > 0.26)
                             {
-                                cs_net_lib.Model.CopyPartData(t, cov);
+                                cs_net_lib.Model.CopyPartData(piece, templateBeam);
 
-                                if (cp != "")
-                                    t.Class = cp;
+                                if (resultClass != "")
+                                    piece.Class = resultClass;
 
                                 int TUBE_STATE_VALUE = 1;
 
-                                if (pTemp.cuttedPipes.Contains(t) == false)
-                                    pTemp.cuttedPipes.Add(t);
+                                if (pipe.cuttedPipes.Contains(piece) == false)
+                                    pipe.cuttedPipes.Add(piece);
 
-                                t.Position.Plane = Position.PlaneEnum.MIDDLE;
-                                t.Position.Depth = Position.DepthEnum.MIDDLE;
-                                t.Insert();
+                                piece.Position.Plane = Position.PlaneEnum.MIDDLE;
+                                piece.Position.Depth = Position.DepthEnum.MIDDLE;
+                                piece.Insert();
 
-                                t.SetUserProperty(StringResourceLoader.GetString(5308), TUBE_STATE_VALUE);
+                                piece.SetUserProperty(StringResourceLoader.GetString(5308), TUBE_STATE_VALUE);
                             }
                         }
                     }
-                    else if (aP.Count == 0)
+                    else if (segmentHits.Count == 0)
                     {
-                        ArrayList aS = new ArrayList();
-                        ArrayList aE = new ArrayList();
+                        ArrayList startHits = new ArrayList();
+                        ArrayList endHits = new ArrayList();
 
-                        aS = s5.Intersect(new Point(cov.StartPoint.X, cov.StartPoint.Y, cov.StartPoint.Z - 2000),
-                                              new Point(cov.StartPoint.X, cov.StartPoint.Y, cov.StartPoint.Z + 2000));
+                        startHits = slabSolid.Intersect(new Point(templateBeam.StartPoint.X, templateBeam.StartPoint.Y, templateBeam.StartPoint.Z - 2000),
+                                              new Point(templateBeam.StartPoint.X, templateBeam.StartPoint.Y, templateBeam.StartPoint.Z + 2000));
 
-                        aE = s5.Intersect(new Point(cov.EndPoint.X, cov.EndPoint.Y, cov.EndPoint.Z - 2000),
-                                              new Point(cov.EndPoint.X, cov.EndPoint.Y, cov.EndPoint.Z + 2000));
+                        endHits = slabSolid.Intersect(new Point(templateBeam.EndPoint.X, templateBeam.EndPoint.Y, templateBeam.EndPoint.Z - 2000),
+                                              new Point(templateBeam.EndPoint.X, templateBeam.EndPoint.Y, templateBeam.EndPoint.Z + 2000));
 
 
-                        if (aS.Count >= 2 && aE.Count >= 2)
+                        if (startHits.Count >= 2 && endHits.Count >= 2)
                         {
-                            Beam t = new Beam(cov.StartPoint, cov.EndPoint);
-                            if (T3D.Distance.PointToPoint(t.StartPoint, t.EndPoint) > 0.26)
+                            Beam piece = new Beam(templateBeam.StartPoint, templateBeam.EndPoint);
+                            if (T3D.Distance.PointToPoint(piece.StartPoint, piece.EndPoint) > 0.26)
                             {
-                                cs_net_lib.Model.CopyPartData(t, cov);
+                                cs_net_lib.Model.CopyPartData(piece, templateBeam);
 
-                                if (cp != "")
-                                    t.Class = cp;
+                                if (resultClass != "")
+                                    piece.Class = resultClass;
 
                                 int TUBE_STATE_VALUE = 1;
 
-                                if (pTemp.cuttedPipes.Contains(t) == false)
-                                    pTemp.cuttedPipes.Add(t);
+                                if (pipe.cuttedPipes.Contains(piece) == false)
+                                    pipe.cuttedPipes.Add(piece);
 
-                                t.Position.Plane = Position.PlaneEnum.MIDDLE;
-                                t.Position.Depth = Position.DepthEnum.MIDDLE;
-                                t.Insert();
+                                piece.Position.Plane = Position.PlaneEnum.MIDDLE;
+                                piece.Position.Depth = Position.DepthEnum.MIDDLE;
+                                piece.Insert();
 
-                                t.SetUserProperty(StringResourceLoader.GetString(5308), TUBE_STATE_VALUE);
+                                piece.SetUserProperty(StringResourceLoader.GetString(5308), TUBE_STATE_VALUE);
                             }
                         }
 
@@ -380,62 +380,62 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         /// <summary>
         /// pipes[0] must have at least one cut piece, because indexing cuttedPipes throws on an
         /// empty list. Mode 0 uses a profile cut, and modes 1 to 4 use a chamfer. Modes 3 and 4
-        /// repeat 1 and 2 with pCase three. side six marks the start.
+        /// repeat 1 and 2 with bendShape three. side six marks the start.
         /// </summary>
-        void CutAtStartSide(ref List<Pipes> pipes, Point originNoCut, double distanceC, ref ArrayList Output)
+        void CutAtStartSide(ref List<Pipes> pipes, Point originNoCut, double distanceC, ref ArrayList levelGroups)
         {
-            int end = pluginData.startCBup;
-            double e_end = pluginData.e_start;
-            Pipes rO = pipes[0];
-            double test = pluginData.rValue;
-            ConnectionType pCase = ConnectionType.zero;
-            ConnectionType PC;
+            int mode = pluginData.startCBup;
+            double extension = pluginData.e_start;
+            Pipes pipe = pipes[0];
+            double radius = pluginData.rValue;
+            ConnectionType bendShape = ConnectionType.zero;
+            ConnectionType face;
             ConnectionType side = ConnectionType.six;
-            object oo = rO.cuttedPipes[0];
+            object oo = pipe.cuttedPipes[0];
 
-            switch (end)
+            switch (mode)
             {
                 case 0:
                     {
-                        double tU = pluginData.sCBdownTop;
-                        double tD = pluginData.sCBdownMid;
-                        double tDD = pluginData.sCBdownDown;
-                        double temp = pluginData.startCBdown;
-                        string checkCB3 = "";
+                        double top = pluginData.sCBdownTop;
+                        double middle = pluginData.sCBdownMid;
+                        double bottom = pluginData.sCBdownDown;
+                        double cutType = pluginData.startCBdown;
+                        string profile = "";
                         // A profile cut is made only when the mode is 1 or 2. Any other value
                         // still builds the string, but no cut is made.
-                        if (temp == 1)
-                            checkCB3 = StringResourceLoader.GetString(956);
-                        else if (temp == 2)
-                            checkCB3 = StringResourceLoader.GetString(951);
+                        if (cutType == 1)
+                            profile = StringResourceLoader.GetString(956);
+                        else if (cutType == 2)
+                            profile = StringResourceLoader.GetString(951);
 
                         // The dimensions are truncated to whole numbers, so 12.7 becomes 12. Top
                         // and bottom each appear twice in the profile string.
-                        checkCB3 = checkCB3 + ((int)tU).ToString() + StringResourceLoader.GetString(955) + ((int)tU).ToString() + StringResourceLoader.GetString(949) + ((int)tDD).ToString() + StringResourceLoader.GetString(955) + ((int)tDD).ToString();
+                        profile = profile + ((int)top).ToString() + StringResourceLoader.GetString(955) + ((int)top).ToString() + StringResourceLoader.GetString(949) + ((int)bottom).ToString() + StringResourceLoader.GetString(955) + ((int)bottom).ToString();
 
-                        if (temp == 1 || temp == 2)
+                        if (cutType == 1 || cutType == 2)
                         {
-                            CutSlabsWithProfile(checkCB3, tD, originNoCut, rO, side, distanceC);
+                            CutSlabsWithProfile(profile, middle, originNoCut, pipe, side, distanceC);
                         }
                         break;
                     }
                 case 1:
-                    PC = ConnectionType.one;
-                    CutPipeWithChamfer(ref pipes, originNoCut, e_end, rO, PC, test, pCase, side, distanceC, ref Output);
+                    face = ConnectionType.one;
+                    CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 2:
-                    PC = ConnectionType.two;
-                    CutPipeWithChamfer(ref pipes, originNoCut, e_end, rO, PC, test, pCase, side, distanceC, ref Output);
+                    face = ConnectionType.two;
+                    CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 3:
-                    PC = ConnectionType.one;
-                    pCase = ConnectionType.three;
-                    CutPipeWithChamfer(ref pipes, originNoCut, e_end, rO, PC, test, pCase, side, distanceC, ref Output);
+                    face = ConnectionType.one;
+                    bendShape = ConnectionType.three;
+                    CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 4:
-                    PC = ConnectionType.two;
-                    pCase = ConnectionType.three;
-                    CutPipeWithChamfer(ref pipes, originNoCut, e_end, rO, PC, test, pCase, side, distanceC, ref Output);
+                    face = ConnectionType.two;
+                    bendShape = ConnectionType.three;
+                    CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
             }
         }
@@ -444,97 +444,96 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         /// This mirrors the start side but uses the last pipe and its last cut piece, with side
         /// seven. Mode 2 uses a different resource for the profile prefix.
         /// </summary>
-        void CutAtEndSide(ref List<Pipes> pipes, Point originNoCut, double distanceC, ref ArrayList Output)
+        void CutAtEndSide(ref List<Pipes> pipes, Point originNoCut, double distanceC, ref ArrayList levelGroups)
         {
-            int end = pluginData.endCBup;
-            double e_end = pluginData.e_end;
-            Pipes rO = pipes[pipes.Count - 1];
-            double test = pluginData.rValueEnd;
-            ConnectionType pCase = ConnectionType.zero;
-            ConnectionType PC;
+            int mode = pluginData.endCBup;
+            double extension = pluginData.e_end;
+            Pipes pipe = pipes[pipes.Count - 1];
+            double radius = pluginData.rValueEnd;
+            ConnectionType bendShape = ConnectionType.zero;
+            ConnectionType face;
             ConnectionType side = ConnectionType.seven;
-            object oo = rO.cuttedPipes[rO.cuttedPipes.Count - 1];
+            object oo = pipe.cuttedPipes[pipe.cuttedPipes.Count - 1];
 
-            switch (end)
+            switch (mode)
             {
                 case 0:
                     {
-                        double tU = pluginData.eCBdownTop;
-                        double tD = pluginData.eCBdownMid;
-                        double tDD = pluginData.eCBdownDown;
-                        double temp = pluginData.endCBdown;
-                        string checkCB3 = "";
-                        if (temp == 1)
-                            checkCB3 = StringResourceLoader.GetString(956);
-                        else if (temp == 2)
-                            checkCB3 = StringResourceLoader.GetString(3219);
+                        double top = pluginData.eCBdownTop;
+                        double middle = pluginData.eCBdownMid;
+                        double bottom = pluginData.eCBdownDown;
+                        double cutType = pluginData.endCBdown;
+                        string profile = "";
+                        if (cutType == 1)
+                            profile = StringResourceLoader.GetString(956);
+                        else if (cutType == 2)
+                            profile = StringResourceLoader.GetString(3219);
 
-                        checkCB3 = checkCB3 + ((int)tU).ToString() + StringResourceLoader.GetString(955) + ((int)tU).ToString() + StringResourceLoader.GetString(949) + ((int)tDD).ToString() + StringResourceLoader.GetString(955) + ((int)tDD).ToString();
+                        profile = profile + ((int)top).ToString() + StringResourceLoader.GetString(955) + ((int)top).ToString() + StringResourceLoader.GetString(949) + ((int)bottom).ToString() + StringResourceLoader.GetString(955) + ((int)bottom).ToString();
 
-                        if (temp == 1 || temp == 2)
+                        if (cutType == 1 || cutType == 2)
                         {
-                            CutSlabsWithProfile(checkCB3, tD, originNoCut, rO, side, distanceC);
+                            CutSlabsWithProfile(profile, middle, originNoCut, pipe, side, distanceC);
                         }
                         break;
                     }
                 case 1:
-                    PC = ConnectionType.one;
-                    CutPipeWithChamfer(ref pipes, originNoCut, e_end, rO, PC, test, pCase, side, distanceC, ref Output);
+                    face = ConnectionType.one;
+                    CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 2:
-                    PC = ConnectionType.two;
-                    CutPipeWithChamfer(ref pipes, originNoCut, e_end, rO, PC, test, pCase, side, distanceC, ref Output);
+                    face = ConnectionType.two;
+                    CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 3:
-                    PC = ConnectionType.one;
-                    pCase = ConnectionType.three;
-                    CutPipeWithChamfer(ref pipes, originNoCut, e_end, rO, PC, test, pCase, side, distanceC, ref Output);
+                    face = ConnectionType.one;
+                    bendShape = ConnectionType.three;
+                    CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 4:
-                    PC = ConnectionType.two;
-                    pCase = ConnectionType.three;
-                    CutPipeWithChamfer(ref pipes, originNoCut, e_end, rO, PC, test, pCase, side, distanceC, ref Output);
+                    face = ConnectionType.two;
+                    bendShape = ConnectionType.three;
+                    CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
             }
 
         }
 
         /// <summary>
-        /// pc picks the piece: six is the first cut piece of the start side and seven is the last
+        /// side picks the piece: six is the first cut piece of the start side and seven is the last
         /// cut piece of the end side. reverse picks which end of that piece is the origin.
         /// </summary>
-        void CutSlabsWithProfile(string checkCB3, double tD, Point originNoCut, Pipes lastObject, ConnectionType pc, double distanceC)
+        void CutSlabsWithProfile(string profile, double middle, Point originNoCut, Pipes pipe, ConnectionType side, double distanceC)
         {
-            Point temp = new Point(originNoCut);
-            Point Point1 = new Point();
-            Point Point2 = new Point();
+            Point savedOrigin = new Point(originNoCut);
+            Point probeStart = new Point();
+            Point probeEnd = new Point();
 
-            Beam eBeam = new Beam();
-            ConnectionType pCase = pc;
+            Beam piece = new Beam();
 
-            if (pCase == ConnectionType.six)
+            if (side == ConnectionType.six)
             {
-                eBeam = lastObject.cuttedPipes[0] as Beam;
+                piece = pipe.cuttedPipes[0] as Beam;
 
-                eBeam.Select();
-                if (lastObject.reverse == true)
-                    originNoCut = eBeam.EndPoint;
+                piece.Select();
+                if (pipe.reverse == true)
+                    originNoCut = piece.EndPoint;
                 else
-                    originNoCut = eBeam.StartPoint;
+                    originNoCut = piece.StartPoint;
             }
-            else if (pCase == ConnectionType.seven)
+            else if (side == ConnectionType.seven)
             {
-                eBeam = lastObject.cuttedPipes[lastObject.cuttedPipes.Count - 1] as Beam;
+                piece = pipe.cuttedPipes[pipe.cuttedPipes.Count - 1] as Beam;
 
-                eBeam.Select();
-                if (lastObject.reverse == true)
-                    originNoCut = eBeam.StartPoint;
+                piece.Select();
+                if (pipe.reverse == true)
+                    originNoCut = piece.StartPoint;
                 else
-                    originNoCut = eBeam.EndPoint;
+                    originNoCut = piece.EndPoint;
             }
 
 
-            T3D.Vector workPlaneVec1 = new T3D.Vector(eBeam.EndPoint - eBeam.StartPoint);
+            T3D.Vector workPlaneVec1 = new T3D.Vector(piece.EndPoint - piece.StartPoint);
 
             // The work plane runs along the piece. After reselecting, the chosen end sits at the
             // local origin, which is why originNoCut is reset to zero.
@@ -542,74 +541,74 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
             originNoCut = new Point();
 
-            eBeam.Select();
+            piece.Select();
 
-            if (pCase == ConnectionType.six)
+            if (side == ConnectionType.six)
             {
-                if (lastObject.reverse == true)
+                if (pipe.reverse == true)
                 {
 
                     // A vertical probe of plus or minus 3000 through the chosen end finds the slab
                     // it stands in.
-                    Point1 = new Point(eBeam.EndPoint.X, eBeam.EndPoint.Y, eBeam.EndPoint.Z - 3000);
-                    Point2 = new Point(eBeam.EndPoint.X, eBeam.EndPoint.Y, eBeam.EndPoint.Z + 3000);
+                    probeStart = new Point(piece.EndPoint.X, piece.EndPoint.Y, piece.EndPoint.Z - 3000);
+                    probeEnd = new Point(piece.EndPoint.X, piece.EndPoint.Y, piece.EndPoint.Z + 3000);
                 }
                 else
                 {
-                    Point1 = new Point(eBeam.StartPoint.X, eBeam.StartPoint.Y, eBeam.EndPoint.Z - 3000);
-                    Point2 = new Point(eBeam.StartPoint.X, eBeam.StartPoint.Y, eBeam.EndPoint.Z + 3000);
+                    probeStart = new Point(piece.StartPoint.X, piece.StartPoint.Y, piece.EndPoint.Z - 3000);
+                    probeEnd = new Point(piece.StartPoint.X, piece.StartPoint.Y, piece.EndPoint.Z + 3000);
                 }
             }
-            else if (pCase == ConnectionType.seven)
+            else if (side == ConnectionType.seven)
             {
-                if (lastObject.reverse == true)
+                if (pipe.reverse == true)
                 {
-                    Point1 = new Point(eBeam.StartPoint.X, eBeam.StartPoint.Y, eBeam.EndPoint.Z - 3000);
-                    Point2 = new Point(eBeam.StartPoint.X, eBeam.StartPoint.Y, eBeam.EndPoint.Z + 3000);
+                    probeStart = new Point(piece.StartPoint.X, piece.StartPoint.Y, piece.EndPoint.Z - 3000);
+                    probeEnd = new Point(piece.StartPoint.X, piece.StartPoint.Y, piece.EndPoint.Z + 3000);
 
                     // On the end side the cut length is negated, so the cut part points back along
                     // the pipe instead of beyond it.
-                    tD = -1 * tD;
+                    middle = -1 * middle;
                 }
                 else
                 {
-                    Point1 = new Point(eBeam.EndPoint.X, eBeam.EndPoint.Y, eBeam.EndPoint.Z - 3000);
-                    Point2 = new Point(eBeam.EndPoint.X, eBeam.EndPoint.Y, eBeam.EndPoint.Z + 3000);
+                    probeStart = new Point(piece.EndPoint.X, piece.EndPoint.Y, piece.EndPoint.Z - 3000);
+                    probeEnd = new Point(piece.EndPoint.X, piece.EndPoint.Y, piece.EndPoint.Z + 3000);
 
-                    tD = -1 * tD;
+                    middle = -1 * middle;
                 }
             }
 
-            Part p1 = lastObject.slabs[0] as Part;
-            p1.Select();
-            for (int i = 0; i < lastObject.slabs.Count; i++)
+            Part slab = pipe.slabs[0] as Part;
+            slab.Select();
+            for (int i = 0; i < pipe.slabs.Count; i++)
             {
-                p1 = lastObject.slabs[i] as Part;
-                p1.Select();
+                slab = pipe.slabs[i] as Part;
+                slab.Select();
 
                 // Only the first slab that the probe fully crosses gets cut. The loop stops after
                 // that.
-                if (p1.GetSolid().Intersect(Point1, Point2).Count == 2)
+                if (slab.GetSolid().Intersect(probeStart, probeEnd).Count == 2)
                 {
-                    Beam rOut = new Beam();
-                    if (lastObject.reverse == false)
+                    Beam cutBeam = new Beam();
+                    if (pipe.reverse == false)
                     {
-                        rOut.StartPoint = originNoCut;
-                        // The cut part extends tD along local X. For a reversed pipe the sign
+                        cutBeam.StartPoint = originNoCut;
+                        // The cut part extends middle along local X. For a reversed pipe the sign
                         // flips, so it still points along the pipe from the origin.
-                        rOut.EndPoint = new Point(originNoCut.X + tD, originNoCut.Y, originNoCut.Z);
+                        cutBeam.EndPoint = new Point(originNoCut.X + middle, originNoCut.Y, originNoCut.Z);
                     }
                     else
                     {
-                        rOut.StartPoint = originNoCut;
-                        rOut.EndPoint = new Point(originNoCut.X - tD, originNoCut.Y, originNoCut.Z);
+                        cutBeam.StartPoint = originNoCut;
+                        cutBeam.EndPoint = new Point(originNoCut.X - middle, originNoCut.Y, originNoCut.Z);
                     }
 
-                    rOut.Profile.ProfileString = checkCB3;
-                    rOut.Position.Plane = Position.PlaneEnum.MIDDLE;
-                    rOut.Position.Depth = Position.DepthEnum.MIDDLE;
+                    cutBeam.Profile.ProfileString = profile;
+                    cutBeam.Position.Plane = Position.PlaneEnum.MIDDLE;
+                    cutBeam.Position.Depth = Position.DepthEnum.MIDDLE;
 
-                    cs_net_lib.Model.PartCut(p1, rOut);
+                    cs_net_lib.Model.PartCut(slab, cutBeam);
 
                     break;
                 }
@@ -617,10 +616,10 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
             setPlane.End();
 
-            // eBeam is removed from the plane's tracked objects after End(), so later plane
+            // piece is removed from the plane's tracked objects after End(), so later plane
             // changes do not transform it.
-            setPlane.RemoveModelObjects(new ModelObject[] { eBeam });
-            originNoCut = new Point(temp);
+            setPlane.RemoveModelObjects(new ModelObject[] { piece });
+            originNoCut = new Point(savedOrigin);
 
         }
     }
