@@ -42,15 +42,13 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     ModelObject mo = moen.Current;
                     if (mo.ToString() == "Tekla.Structures.Model.Beam")
                     {
-                        int i = 1;
-                        (mo as Beam).SetUserProperty("BAR_SYMBOL", (int)i);
+                        (mo as Beam).SetUserProperty("BAR_SYMBOL", 1);
                     }
                 }
             }
         }
 
         #endregion
-        //________________________________________________________________________________________________
         // In case of Change layer connection, This function is creating connection parts on 
         // both level 
         private void BuildConnection(LevelChange beforeFloor, LevelChange afterFloor, ConnectionType menuChoice,
@@ -151,7 +149,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
 
             Point moveOrigPoint = new Point(vec_p1);
-            Point moveHeadPopint = new Point(vec_p2);
+            Point moveHeadPoint = new Point(vec_p2);
 
 
 
@@ -307,7 +305,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
                 if (menuChoice == ConnectionType.cham150)
                 {
-                    cutOrig2.Plane.Origin = new T3D.Point(moveHeadPopint);
+                    cutOrig2.Plane.Origin = new T3D.Point(moveHeadPoint);
                 }
                 else
                 {
@@ -342,25 +340,24 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 if (menuChoice == ConnectionType.cham300)
                 {
 
-                    Beam newBeam6 = new Beam(checkpoint1, checkpoint2);
+                    Beam connectingBeam = new Beam(checkpoint1, checkpoint2);
 
 
-                    Part newpart2 = newBeam6;
+                    Part newpart2 = connectingBeam;
 
                     // The new part takes its properties from the pipe in the thicker slab. If both
                     // slabs are equally thick, the before pipe is used.
                     CopyPartDataByThickness(beforeFloor.thickness, afterFloor.thickness, ref newpart2, ref beCut, ref afCut);
 
-                    newBeam6.Insert();
+                    connectingBeam.Insert();
 
-                    con.partsForConnection.Add(newBeam6);
+                    con.partsForConnection.Add(connectingBeam);
 
-                    int i2 = 1;
-                    newBeam6.SetUserProperty("BAR_SYMBOL", (int)i2);
+                    connectingBeam.SetUserProperty("BAR_SYMBOL", 1);
                 }
                 else
                 {
-                    PolyBeam polB = new PolyBeam();
+                    PolyBeam curveBeam = new PolyBeam();
 
                     // Only Z is averaged: the rounded middle contour point sits at the local
                     // origin, at the mean height of the two trim points. Its rounding radius
@@ -369,24 +366,23 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
                     Tekla.Structures.Model.ContourPoint cp1 = new Tekla.Structures.Model.ContourPoint(moveOrigPoint, null);
                     Tekla.Structures.Model.ContourPoint cp2 = new Tekla.Structures.Model.ContourPoint(new Point(0, 0, midY), new Chamfer(myOffset, 0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING));
-                    Tekla.Structures.Model.ContourPoint cp3 = new Tekla.Structures.Model.ContourPoint(moveHeadPopint, null);
+                    Tekla.Structures.Model.ContourPoint cp3 = new Tekla.Structures.Model.ContourPoint(moveHeadPoint, null);
 
-                    polB.AddContourPoint(cp1);
-                    polB.AddContourPoint(cp2);
-                    polB.AddContourPoint(cp3);
+                    curveBeam.AddContourPoint(cp1);
+                    curveBeam.AddContourPoint(cp2);
+                    curveBeam.AddContourPoint(cp3);
 
-                    Part newpart3 = polB;
+                    Part newpart3 = curveBeam;
 
                     CopyPartDataByThickness(beforeFloor.thickness, afterFloor.thickness, ref newpart3, ref beCut, ref afCut);
 
-                    polB.Insert();
+                    curveBeam.Insert();
 
 
-                    con.partsForConnection.Add(polB);
+                    con.partsForConnection.Add(curveBeam);
 
 
-                    int i2 = 1;
-                    polB.SetUserProperty("BAR_SYMBOL", (int)i2);
+                    curveBeam.SetUserProperty("BAR_SYMBOL", 1);
                 }
             }
 
@@ -404,16 +400,15 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
 
         }
-        // Function ends
-        void GetEndPoints(Part pOne, ref T3D.Point pt1, ref Point pt2, bool reverse)
+        void GetEndPoints(Part part, ref T3D.Point pt1, ref Point pt2, bool reverse)
         {
             // Pipe end points are taken from the first three contour points of a polybeam. Which
             // two are used depends on which pair shares X and Y, meaning a vertical leg. The
             // reverse flag swaps begin and end.
-            if (pOne.ToString() == "Tekla.Structures.Model.PolyBeam")
+            if (part.ToString() == "Tekla.Structures.Model.PolyBeam")
             {
 
-                PolyBeam polb1 = pOne as PolyBeam;
+                PolyBeam polb1 = part as PolyBeam;
 
 
                 polb1.Select();
@@ -426,10 +421,8 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
                 Tekla.Structures.Model.ContourPoint c2 = polArray[2] as Tekla.Structures.Model.ContourPoint;
 
-                Tekla.Structures.Model.ContourPoint point1 = c2;
                 // If neither pair matches in plan, pt1 and pt2 are left as passed in.
-                bool i = cs_net_lib.Compare.EQ(c0.X, c1.X);
-                if (i)
+                if (cs_net_lib.Compare.EQ(c0.X, c1.X))
                 {
 
                     if (cs_net_lib.Compare.EQ(c0.Y, c1.Y))
@@ -437,7 +430,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
                         if (reverse)
                         {
-                            pt1 = new Point(point1.X, point1.Y, point1.Z);
+                            pt1 = new Point(c2.X, c2.Y, c2.Z);
 
                             pt2 = new Point(c1.X, c1.Y, c1.Z);
                         }
@@ -445,11 +438,11 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                         {
                             pt1 = new Point(c1.X, c1.Y, c1.Z);
 
-                            pt2 = new Point(point1.X, point1.Y, point1.Z);
+                            pt2 = new Point(c2.X, c2.Y, c2.Z);
                         }
                     }
                 }
-                if (cs_net_lib.Compare.EQ(c1.X, point1.X) && cs_net_lib.Compare.EQ(c1.Y, point1.Y))
+                if (cs_net_lib.Compare.EQ(c1.X, c2.X) && cs_net_lib.Compare.EQ(c1.Y, c2.Y))
                 {
                     if (reverse)
                     {
@@ -469,7 +462,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
             {
                 // Any part that is not a polybeam is treated as a Beam. Its start and end points
                 // give the ends, swapped when reverse is set.
-                Beam b1 = pOne as Beam;
+                Beam b1 = part as Beam;
                 if (reverse)
                 {
                     pt1 = b1.EndPoint;
@@ -484,17 +477,17 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 }
             }
         }
-        void CopyPartDataByThickness(double beforeFloorHeight, double afterFloorHeight, ref Part aip, ref Part beforeSlab, ref Part afterSlab)
+        void CopyPartDataByThickness(double beforeFloorHeight, double afterFloorHeight, ref Part newPart, ref Part beforePipe, ref Part afterPipe)
         {
 
             // If both slabs are equally thick, the before slab's pipe wins.
             if (beforeFloorHeight >= afterFloorHeight)
             {
-                cs_net_lib.Model.CopyPartData(aip, beforeSlab);
+                cs_net_lib.Model.CopyPartData(newPart, beforePipe);
             }
             else
             {
-                cs_net_lib.Model.CopyPartData(aip, afterSlab);
+                cs_net_lib.Model.CopyPartData(newPart, afterPipe);
             }
 
         }
