@@ -22,7 +22,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         public ModelObject selectedObject { get; protected set; }
 
         List<Tekla.Structures.Plugins.PluginBase.InputDefinition> _inputPlugin;
-        CSTubesinfloorslabsNetm063Plugin _parrentPlugin;
+        CSTubesinfloorslabsNetm063Plugin _parentPlugin;
 
         public string classListPipe;
         public string nameListPipe;
@@ -101,10 +101,10 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         /// Copies every field from data, then clears default markers through DefaultAssignment,
         /// which must run after the copy.
         /// </summary>
-        public StructuresDataPlugin(CSTubesinfloorslabsNetm063Plugin parrentPlugin, StructuresData data)
+        public StructuresDataPlugin(CSTubesinfloorslabsNetm063Plugin parentPlugin, StructuresData data)
         {
             isInputValid = true;
-            _parrentPlugin = parrentPlugin;
+            _parentPlugin = parentPlugin;
 
             model = new Model();
 
@@ -217,9 +217,9 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         {
             // Only positionPlaneCB and j_slopesCB1 are reset from the default marker to 0. Other
             // fields keep whatever value they arrived with.
-            if (_parrentPlugin.IsDefaultValue(positionPlaneCB))
+            if (_parentPlugin.IsDefaultValue(positionPlaneCB))
                 positionPlaneCB = 0;
-            if (_parrentPlugin.IsDefaultValue(j_slopesCB1))
+            if (_parentPlugin.IsDefaultValue(j_slopesCB1))
                 j_slopesCB1 = 0;
         }
     }
