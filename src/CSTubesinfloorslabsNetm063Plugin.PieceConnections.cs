@@ -234,10 +234,10 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 Vector newvecX1 = new Vector();
                 Vector newvecX2 = new Vector();
 
-                if (menuChoice == ConnectionType.cham300)
+                if (menuChoice == ConnectionType.ConcreteCurve)
                 {
 
-                    // For cham300, each cut axis is the bisector between the pipe's own direction
+                    // For ConcreteCurve, each cut axis is the bisector between the pipe's own direction
                     // and the line to the other intersection point. This gives a mitre-like cut at
                     // each end.
                     Vector newpointVec1 = new Vector((pointInter21.X - pointInter11.X), (pointInter21.Y - pointInter11.Y), (pointInter21.Z - pointInter11.Z));
@@ -262,10 +262,10 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     newvecX1 = new Vector(midPoint - pointInter11);
                     newvecX2 = new Vector(newcalMid11 - pointInter21);
                 }
-                if (menuChoice == ConnectionType.cham150)
+                if (menuChoice == ConnectionType.SteelCurve)
                 {
 
-                    // For cham150, each cut is perpendicular to its pipe in plan, placed at the
+                    // For SteelCurve, each cut is perpendicular to its pipe in plan, placed at the
                     // trimmed distance dist2 from the corner.
                     newvecX1 = new Vector(beVec.Y, -beVec.X, beVec.Z);
                     newvecX2 = new Vector(afVec.Y, -afVec.X, afVec.Z);
@@ -276,7 +276,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 Tekla.Structures.Model.CutPlane cutOrig = new Tekla.Structures.Model.CutPlane();
                 cutOrig.Plane = new Tekla.Structures.Model.Plane();
 
-                if (menuChoice == ConnectionType.cham150)
+                if (menuChoice == ConnectionType.SteelCurve)
                 {
                     cutOrig.Plane.Origin = new T3D.Point(moveOrigPoint);
                 }
@@ -303,7 +303,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 Tekla.Structures.Model.CutPlane cutOrig2 = new Tekla.Structures.Model.CutPlane();
                 cutOrig2.Plane = new Tekla.Structures.Model.Plane();
 
-                if (menuChoice == ConnectionType.cham150)
+                if (menuChoice == ConnectionType.SteelCurve)
                 {
                     cutOrig2.Plane.Origin = new T3D.Point(moveHeadPoint);
                 }
@@ -337,7 +337,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
 
 
-                if (menuChoice == ConnectionType.cham300)
+                if (menuChoice == ConnectionType.ConcreteCurve)
                 {
 
                     Beam connectingBeam = new Beam(checkpoint1, checkpoint2);

@@ -380,7 +380,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         /// <summary>
         /// pipes[0] must have at least one cut piece, because indexing cuttedPipes throws on an
         /// empty list. Mode 0 uses a profile cut, and modes 1 to 4 use a chamfer. Modes 3 and 4
-        /// repeat 1 and 2 with bendShape three. side six marks the start.
+        /// repeat 1 and 2 with bendShape Taper. side Start marks the start.
         /// </summary>
         void CutAtStartSide(ref List<Pipes> pipes, Point originNoCut, double distanceC, ref ArrayList levelGroups)
         {
@@ -390,7 +390,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
             double radius = pluginData.rValue;
             ConnectionType bendShape = ConnectionType.zero;
             ConnectionType face;
-            ConnectionType side = ConnectionType.six;
+            ConnectionType side = ConnectionType.Start;
             object oo = pipe.cuttedPipes[0];
 
             switch (mode)
@@ -420,21 +420,21 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                         break;
                     }
                 case 1:
-                    face = ConnectionType.one;
+                    face = ConnectionType.Top;
                     CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 2:
-                    face = ConnectionType.two;
+                    face = ConnectionType.Bottom;
                     CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 3:
-                    face = ConnectionType.one;
-                    bendShape = ConnectionType.three;
+                    face = ConnectionType.Top;
+                    bendShape = ConnectionType.Taper;
                     CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 4:
-                    face = ConnectionType.two;
-                    bendShape = ConnectionType.three;
+                    face = ConnectionType.Bottom;
+                    bendShape = ConnectionType.Taper;
                     CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
             }
@@ -442,7 +442,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
         /// <summary>
         /// This mirrors the start side but uses the last pipe and its last cut piece, with side
-        /// seven. Mode 2 uses a different resource for the profile prefix.
+        /// End. Mode 2 uses a different resource for the profile prefix.
         /// </summary>
         void CutAtEndSide(ref List<Pipes> pipes, Point originNoCut, double distanceC, ref ArrayList levelGroups)
         {
@@ -452,7 +452,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
             double radius = pluginData.rValueEnd;
             ConnectionType bendShape = ConnectionType.zero;
             ConnectionType face;
-            ConnectionType side = ConnectionType.seven;
+            ConnectionType side = ConnectionType.End;
             object oo = pipe.cuttedPipes[pipe.cuttedPipes.Count - 1];
 
             switch (mode)
@@ -478,21 +478,21 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                         break;
                     }
                 case 1:
-                    face = ConnectionType.one;
+                    face = ConnectionType.Top;
                     CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 2:
-                    face = ConnectionType.two;
+                    face = ConnectionType.Bottom;
                     CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 3:
-                    face = ConnectionType.one;
-                    bendShape = ConnectionType.three;
+                    face = ConnectionType.Top;
+                    bendShape = ConnectionType.Taper;
                     CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
                 case 4:
-                    face = ConnectionType.two;
-                    bendShape = ConnectionType.three;
+                    face = ConnectionType.Bottom;
+                    bendShape = ConnectionType.Taper;
                     CutPipeWithChamfer(ref pipes, originNoCut, extension, pipe, face, radius, bendShape, side, distanceC, ref levelGroups);
                     break;
             }
@@ -500,7 +500,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
         }
 
         /// <summary>
-        /// side picks the piece: six is the first cut piece of the start side and seven is the last
+        /// side picks the piece: Start is the first cut piece of the start side and End is the last
         /// cut piece of the end side. reverse picks which end of that piece is the origin.
         /// </summary>
         void CutSlabsWithProfile(string profile, double middle, Point originNoCut, Pipes pipe, ConnectionType side, double distanceC)
@@ -511,7 +511,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
             Beam piece = new Beam();
 
-            if (side == ConnectionType.six)
+            if (side == ConnectionType.Start)
             {
                 piece = pipe.cuttedPipes[0] as Beam;
 
@@ -521,7 +521,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                 else
                     originNoCut = piece.StartPoint;
             }
-            else if (side == ConnectionType.seven)
+            else if (side == ConnectionType.End)
             {
                 piece = pipe.cuttedPipes[pipe.cuttedPipes.Count - 1] as Beam;
 
@@ -543,7 +543,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
 
             piece.Select();
 
-            if (side == ConnectionType.six)
+            if (side == ConnectionType.Start)
             {
                 if (pipe.reverse == true)
                 {
@@ -559,7 +559,7 @@ namespace CS_Tubes_in_floor_slabs_Net_m063
                     probeEnd = new Point(piece.StartPoint.X, piece.StartPoint.Y, piece.EndPoint.Z + 3000);
                 }
             }
-            else if (side == ConnectionType.seven)
+            else if (side == ConnectionType.End)
             {
                 if (pipe.reverse == true)
                 {
